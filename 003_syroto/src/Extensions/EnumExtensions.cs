@@ -45,5 +45,18 @@ namespace syroto.Extensions
     }
     #endregion
   }
+
+  public static class StringEnum
+  {
+    /// <summary>
+    /// The text of the StringValueAttribute on the enum member, or null when it has none.
+    /// </summary>
+    public static string GetStringValue(Enum value)
+    {
+      var field = value.GetType().GetField(value.ToString());
+      var attributes = field == null ? null : (StringValueAttribute[])field.GetCustomAttributes(typeof(StringValueAttribute), false);
+      return attributes != null && attributes.Length > 0 ? attributes[0].Value : null;
+    }
+  }
   #endregion
 }

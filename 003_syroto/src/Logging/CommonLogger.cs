@@ -193,19 +193,19 @@ namespace syroto.Logging
             }
 
             // log thread id
-            if ((logOptions & LogOptions.TreadId) != 0)
+            if ((logOptions & LogOptions.LogThreadInText) != 0)
             {
                 logString = String.Format("[{0}]  {1}", Thread.CurrentThread.ManagedThreadId, logString);
             }
             // local date / time prefix
-            if ((logOptions & (LogOptions.Time | LogOptions.Date)) != 0)
+            if ((logOptions & (LogOptions.LogTimeInText | LogOptions.LogDateInText)) != 0)
             {
                 DateTime currentTime = DateTime.Now;
                 String time = "";
                 String date = "";
                 
-                if ((logOptions & LogOptions.Time) != 0) time = currentTime.ToString("HH:mm:ss.fff");
-                if ((logOptions & LogOptions.Date) != 0) date = currentTime.ToString(@"yyyy\/MM\/dd");
+                if ((logOptions & LogOptions.LogTimeInText) != 0) time = currentTime.ToString("HH:mm:ss.fff");
+                if ((logOptions & LogOptions.LogDateInText) != 0) date = currentTime.ToString(@"yyyy\/MM\/dd");
 
                 // With both date and time, they are joined by one space. With only one, there is
                 // no separator.

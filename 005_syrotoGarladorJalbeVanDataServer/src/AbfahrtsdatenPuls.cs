@@ -29,12 +29,12 @@ namespace syroto.Garlador.JalbeVan.DataServer
         public bool Prognose { get; set; }
 
         /// <summary>
-        /// Maps an operator branch name or number to the shared vehicle type; Tram becomes Strba.
+        /// Maps an operator branch name or number to the shared vehicle type; Tram stays Tram.
         /// </summary>
         public static Fahrzeugtyp ToFahrzeugtyp(String s)
         {
-            Fahrzeugtyp ft = Fahrzeugtyp.Unbekannt;
-            // Any parse failure leaves ft as Unbekannt, so callers always get a value and never an
+            Fahrzeugtyp ft = Fahrzeugtyp.Undefined;
+            // Any parse failure leaves ft as Undefined, so callers always get a value and never an
             // exception.
             try
             {
@@ -47,14 +47,14 @@ namespace syroto.Garlador.JalbeVan.DataServer
                         ft = Fahrzeugtyp.Bus;
                         break;
                     case PWWebservice.Betriebszweig.Tram:
-                        ft = Fahrzeugtyp.Strba;
+                        ft = Fahrzeugtyp.Tram;
                         break;
                     case PWWebservice.Betriebszweig.UBahn:
                         ft = Fahrzeugtyp.UBahn;
                         break;
                     // Undefiniert and any out-of-range number that Enum.Parse accepts land here.
                     default:
-                        ft = Fahrzeugtyp.Unbekannt;
+                        ft = Fahrzeugtyp.Undefined;
                         break;
                 }
             }

@@ -56,6 +56,23 @@ namespace syroto.Garlador.JalbeVan.DataServer
         }
 
         /// <summary>
+        /// Initialisiert den Controller
+        /// </summary>
+        public void Initialize()
+        {
+            // Endless ticks, each due at the next display update second; nothing runs until
+            // StartEventTrigger subscribes.
+            timerPulsWebsevice = Observable.Generate<int, int>(
+               initialState: 0,
+               condition: i => true,
+               iterate: i => i += 1,
+               resultSelector: i => i,
+               timeSelector: i => ControllerMain.Instance.GetNextDisplayUpdateTime(0),
+               scheduler: scheduler
+               );
+        }
+
+        /// <summary>
         /// Needs timerPulsWebsevice to be set first. Every tick rebuilds and sends the whole
         /// display content.
         /// </summary>
@@ -211,7 +228,7 @@ namespace syroto.Garlador.JalbeVan.DataServer
                 displayContent.Sonderinformationen.Add(new DisplayInhalt.Sonderinformation()
                 {
                     Text = sondertext,
-                    Informationstyp = DisplayInhalt.Sonderinformationstyp.Text
+                    Informationstyp = DisplayInhalt.Sonderinformationstyp.Information
                 });
             }
             displayContent.ShowAbfahrtenSondertext = displayContent.Sonderinformationen.Count > 0;

@@ -303,7 +303,7 @@ namespace syroto.Utils {
 		/// Returns defaultValue for null, empty or unconvertible input; conversion errors are
 		/// swallowed.
 		/// </summary>
-		public static T ConvertTo<T>(string value, T defaultValue) {
+		public static T ConvertTo<T>(this string value, T defaultValue) {
 			if (string.IsNullOrEmpty(value)) {
 				return defaultValue;
 			}

@@ -119,7 +119,7 @@ namespace syroto.Garlador.Display.UserControls.Abfahrtsmonitor {
 
     /// <summary>
     /// Nothing in the code shown reads this value; the number of rows shown follows the items in
-    /// Zeilen.
+    /// ZeilenListe.
     /// </summary>
     [Category("Design Liste")]
     public int Zeilenanzahl {
@@ -305,7 +305,7 @@ namespace syroto.Garlador.Display.UserControls.Abfahrtsmonitor {
       if (this.DataContext == null) {
         this.DataContext = new AbfahrtsmonitorViewModel();
       }
-      // Items.Count reflects the bound Zeilen collection; an empty or null source shows the
+      // Items.Count reflects the bound ZeilenListe collection; an empty or null source shows the
       // fallback text in the same grid row instead of the list.
       if (ZeilenLB.Items.Count == 0) {
         ZeilenLB.Visibility = Visibility.Hidden;
@@ -328,7 +328,7 @@ namespace syroto.Garlador.Display.UserControls.Abfahrtsmonitor {
     /// <summary>
     /// SourceUpdated and TargetUpdated are only raised because the ItemsSource binding sets
     /// NotifyOnSourceUpdated and NotifyOnTargetUpdated; without those flags the visibility would
-    /// not follow a reassigned Zeilen.
+    /// not follow a reassigned ZeilenListe.
     /// </summary>
     private void ZeilenLB_SourceUpdated(object sender, DataTransferEventArgs e) {
       log.DebugFormat("ZeilenLB_SourceUpdated: {0}", e.Source.ToString());

@@ -63,13 +63,13 @@ namespace syroto.Garlador.Display.UserControls.Sonderinformation.Converters
                 // Iconset 2 gives "signwarn2", while Iconset 0 gives "signwarn".
                 switch (iconTyp)
                 {
-                    case (int)IconType.Info:
+                    case (int)SpecialInfoData.IconType.INFO:
                         imageStr += "signinfo";
                         break;
-                    case (int)IconType.Warning:
+                    case (int)SpecialInfoData.IconType.WARNING:
                         imageStr += "signwarn";
                         break;
-                    case (int)IconType.Error:
+                    case (int)SpecialInfoData.IconType.ERROR:
                         imageStr += "signerror";
                         break;
                     default:

@@ -367,7 +367,7 @@ namespace syroto.Garlador.JalbeVan.Display.Views
             IPAddress HttpAddress = null;//Fake-wert wird im catch gebraucht für bessere Log-Message
             try
             {
-                HttpPort = ConfigurationParameter.DisplayServerPort;
+                HttpPort = (UInt16)ConfigurationParameter.DisplayServerPort;
                 HttpAddress = ConfigurationParameter.DisplayServerHost;
                 httpServer = new HttpServer(HttpPort, HttpAddress);
                 httpServer.ProcessPostData += new HttpServer.ProcessPostDataHandler(httpServer_ProcessPostData);
@@ -486,14 +486,14 @@ namespace syroto.Garlador.JalbeVan.Display.Views
                     try
                     {
                         // Strips ".png" and parses case-insensitively, so "X.png" parses as X.
-                        // Unknown or null types end up as ANDERER.
+                        // Unknown or null types end up as Undefined.
                         abfahrt.Fahrzeugtyp = abfahrt.Fahrzeugtyp.Replace(".png" ,"");
                         abfahrtsmonitorZeileVM.VTyp = (Fahrzeugtyp)Enum.Parse(typeof(Fahrzeugtyp), abfahrt.Fahrzeugtyp, true);
                     }
                     catch(Exception ex)
                     {
                         log.ErrorFormat("Fahrzeugtyp Format error: {0}", ex.Message);
-                        abfahrtsmonitorZeileVM.VTyp = Fahrzeugtyp.ANDERER;
+                        abfahrtsmonitorZeileVM.VTyp = Fahrzeugtyp.Undefined;
                     }
                     
                     if (Properties.Settings.Default.ShowSollzeit)
@@ -553,10 +553,9 @@ namespace syroto.Garlador.JalbeVan.Display.Views
                     // Any type not listed here is shown with the INFO icon.
                     switch(info.Informationstyp)
                     {
-                        case DisplayInhalt.Sonderinformationstyp.INFO: { ik = SpecialInfoData.IconType.INFO; break; }
-                        case DisplayInhalt.Sonderinformationstyp.BAUSTELLE: { ik = SpecialInfoData.IconType.BAUSTELLE; break; }
-                        case DisplayInhalt.Sonderinformationstyp.STOERUNG: { ik = SpecialInfoData.IconType.STOERUNG; break; }
-                        case DisplayInhalt.Sonderinformationstyp.WARNUNG: { ik = SpecialInfoData.IconType.WARNUNG; break; }
+                        case DisplayInhalt.Sonderinformationstyp.Information: { ik = SpecialInfoData.IconType.INFO; break; }
+                        case DisplayInhalt.Sonderinformationstyp.Error: { ik = SpecialInfoData.IconType.ERROR; break; }
+                        case DisplayInhalt.Sonderinformationstyp.Warning: { ik = SpecialInfoData.IconType.WARNING; break; }
                         default: { ik = SpecialInfoData.IconType.INFO; break; }
                     }
                     mainWindowViewModel.SpecialInfos.SpecialInfos.Add(new SpecialInfoData(info.Titel, info.Text, ik));

@@ -125,7 +125,7 @@ namespace syroto.Tests.DataServer
     /// <summary>
     /// Makes the last request count as successful, as after a fetch.
     /// </summary>
-    static void MarkWebserviceReady()
+    internal static void MarkWebserviceReady()
     {
       typeof(ControllerPulsWebservice).GetField("isPulsWebserviceAvailable", BindingFlags.NonPublic | BindingFlags.Instance)
         .SetValue(ControllerPulsWebservice.Instance, true);

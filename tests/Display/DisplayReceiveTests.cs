@@ -29,8 +29,7 @@ namespace syroto.Tests.Display
         Steig = "2", AbfahrtszeitSoll = DateTime.Now.AddMinutes(4), AbfahrtszeitPrognose = DateTime.Now.AddMinutes(6), Prognose = true
       });
       ControllerMain.Instance.AddOrUpdateSondertexte(new[] { "Aufzug defekt", "Umleitung über Rathenauplatz" });
-      typeof(ControllerPulsWebservice).GetField("isPulsWebserviceAvailable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-        .SetValue(ControllerPulsWebservice.Instance, true);
+      DataServer.DataServerTests.MarkWebserviceReady();
 
       var server = new HttpServer(DataServerConfiguration.DisplayServerPort, IPAddress.Loopback);
       string received = null;

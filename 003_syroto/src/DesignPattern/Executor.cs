@@ -22,7 +22,7 @@ namespace syroto.DesignPattern
     private static BaseExecutor executor = null;
     private static int sleepIntervall;
 
-    private IntervallExecutor()
+    protected IntervallExecutor()
       : base()
     {
     }

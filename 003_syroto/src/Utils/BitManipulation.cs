@@ -95,9 +95,10 @@ namespace syroto.Utils {
 		}
 
 		public static int SetBits(byte[] data, int start, DateTime dateTime, bool withMilliseconds, string logName) {
-			// Seconds since 1970 in the same Kind as the input, rounded to the nearest second and
-			// stored in 32 bits. The 10-bit millisecond field that follows holds 0..999.
-			UInt32 time32 = (UInt32)((dateTime - new DateTime(1970, 1, 1, 0, 0, 0, dateTime.Kind)).TotalSeconds + 0.5);
+			// Seconds since 1970 in the same Kind as the input, stored in 32 bits: rounded to the
+			// nearest second, or cut to whole seconds when the 10-bit millisecond field (0..999)
+			// follows.
+			UInt32 time32 = (UInt32)((dateTime - new DateTime(1970, 1, 1, 0, 0, 0, dateTime.Kind)).TotalSeconds + (withMilliseconds ? 0 : 0.5));
 			start = SetBits(data, start, 32, time32, logName == null ? null : logName);
 			if (withMilliseconds) {
 				start = SetBits(data, start, 10, (UInt32)dateTime.Millisecond, logName == null ? null : logName + "-ms");

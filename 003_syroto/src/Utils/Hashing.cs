@@ -178,15 +178,14 @@ namespace syroto.Utils
         public class Crc16
         {
             /// <summary>
-            /// Reflected 0x8005 polynomial with initial value 0. Modbus CRC starts at 0xFFFF, so
-            /// results differ from the standard Modbus CRC unless the caller compensates.
+            /// Reflected 0x8005 polynomial with the Modbus initial value 0xFFFF.
             /// </summary>
             const ushort polynomial = 0xA001;
             ushort[] table = new ushort[256];
 
             public ushort ComputeChecksum(byte[] bytes)
             {
-                ushort crc = 0;
+                ushort crc = 0xFFFF;
                 for (int i = 0; i < bytes.Length; ++i)
                 {
                     byte index = (byte)(crc ^ bytes[i]);

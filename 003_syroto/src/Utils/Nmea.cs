@@ -59,12 +59,12 @@ namespace syroto.Utils
             // "4807.50000,N".
             int intValue = (int)value / 60;
             double doubleValue = value - (intValue * 60);
-            int intRest = (int)doubleValue;
             
             if (intValue < 0)
                 intValue *= -1;
             if (doubleValue < 0)
                 doubleValue *= -1;
+            int intRest = (int)doubleValue;
 
             // The sign of the input only selects the hemisphere letter; the digits themselves are
             // written as absolute values.

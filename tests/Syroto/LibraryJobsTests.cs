@@ -155,17 +155,22 @@ namespace syroto.Tests.Syroto
     [Fact]
     public void AddDecryptedPasswordToConnectionStringPutsThePlainPasswordIn()
     {
+      Assert.Equal("Server=db;Password=geheim",
+        Configurations.AddDecryptedPasswordToConnectionString("Server=db;Password=" + Encrypt("geheim")));
+    }
+
+    /// <summary>
+    /// The upper-case hex cipher text of a password, made with the framework's classes.
+    /// </summary>
+    internal static string Encrypt(string password)
+    {
       byte[] key = Encoding.UTF8.GetBytes(CommonConstants.PasswordKey);
-      string hex;
       using (var aes = Aes.Create())
       using (var encryptor = aes.CreateEncryptor(SHA256.Create().ComputeHash(key), MD5.Create().ComputeHash(key)))
       {
-        byte[] plain = Encoding.UTF8.GetBytes("geheim");
-        hex = BitConverter.ToString(encryptor.TransformFinalBlock(plain, 0, plain.Length)).Replace("-", "");
+        byte[] plain = Encoding.UTF8.GetBytes(password);
+        return BitConverter.ToString(encryptor.TransformFinalBlock(plain, 0, plain.Length)).Replace("-", "");
       }
-
-      Assert.Equal("Server=db;Password=geheim",
-        Configurations.AddDecryptedPasswordToConnectionString("Server=db;Password=" + hex));
     }
 
     [Fact]

@@ -73,6 +73,27 @@ namespace syroto.Tests.Syroto
     }
 
     [Fact]
+    public void SummaryTimersAddUpTheirRounds()
+    {
+      for (int i = 0; i < 2; i++)
+      {
+        TimerUtils.StartSummaryTimer("Abruf");
+        Thread.Sleep(20);
+        TimerUtils.StopSummaryTimer("Abruf");
+      }
+
+      Assert.Equal(2, TimerUtils.GetSummaryTimer("Abruf").Count);
+      TimeSpan total = TimerUtils.GetSummaryTimerDuration("Abruf");
+      Assert.InRange(total.TotalMilliseconds, 30, 5000);
+      TimeSpan average = TimerUtils.GetSummaryTimerAverageDuration("Abruf");
+      Assert.InRange(average.Ticks, total.Ticks / 2 - 1, total.Ticks / 2 + 1);
+      Assert.Equal(string.Format("Abruf: {0} ms (Average: {1} ms, 2)", total.TotalMilliseconds, average.TotalMilliseconds), TimerUtils.GetSummaryTimerLog("Abruf"));
+      var ex = Assert.Throws<Exception>(() => TimerUtils.StopSummaryTimer("Nie"));
+      Assert.Equal("StopSummaryTimer Nie failed: timer was not started before", ex.Message);
+      TimerUtils.DeleteSummaryTimer("Abruf");
+    }
+
+    [Fact]
     public void AppSettingsOfAConfigurationFile()
     {
       string file = Path.Combine(folder, "anzeige.config");

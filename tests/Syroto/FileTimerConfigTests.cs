@@ -12,8 +12,8 @@ namespace syroto.Tests.Syroto
 {
   public class Dienstinstaller : kpInstaller
   {
-    public void BeforeInstall() { OnBeforeInstall(new Hashtable()); }
-    public void BeforeUninstall() { OnBeforeUninstall(new Hashtable()); }
+    public void RunBeforeInstall() { OnBeforeInstall(new Hashtable()); }
+    public void RunBeforeUninstall() { OnBeforeUninstall(new Hashtable()); }
   }
 
   public class FileTimerConfigTests : IDisposable
@@ -147,12 +147,12 @@ namespace syroto.Tests.Syroto
       Directory.SetCurrentDirectory(folder);
       try
       {
-        installer.BeforeInstall();
+        installer.RunBeforeInstall();
         Assert.Equal("Bahnhof", service.ServiceName);
         Assert.Equal("Anzeigedienst (Bahnhof)", service.DisplayName);
 
         service.DisplayName = "Anzeigedienst";
-        installer.BeforeUninstall();
+        installer.RunBeforeUninstall();
         Assert.Equal("Anzeigedienst (Bahnhof)", service.DisplayName);
       }
       finally

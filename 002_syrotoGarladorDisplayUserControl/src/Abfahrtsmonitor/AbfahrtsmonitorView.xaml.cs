@@ -118,8 +118,7 @@ namespace syroto.Garlador.Display.UserControls.Abfahrtsmonitor {
                                      new PropertyMetadata(new Thickness(0)));
 
     /// <summary>
-    /// Nothing in the code shown reads this value; the number of rows shown follows the items in
-    /// ZeilenListe.
+    /// Number of equal rows that ZeilenLB divides its height into.
     /// </summary>
     [Category("Design Liste")]
     public int Zeilenanzahl {

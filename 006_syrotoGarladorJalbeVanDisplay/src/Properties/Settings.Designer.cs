@@ -24,7 +24,7 @@ namespace syroto.Garlador.JalbeVan.Display.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("30")]
+        [global::System.Configuration.DefaultSettingValueAttribute("90")]
         public int FallbackTimeoutSek {
             get {
                 return ((int)(this["FallbackTimeoutSek"]));

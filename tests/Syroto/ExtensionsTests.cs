@@ -36,8 +36,9 @@ namespace syroto.Tests.Syroto
       var time = new DateTime(2024, 1, 1, 10, 7, 45);
       Assert.Equal(new DateTime(2024, 1, 1, 10, 15, 0), time.RoundMinutes(15, DateTimeExtensions.RoundingDirection.Up));
       Assert.Equal(new DateTime(2024, 1, 1, 10, 0, 0), time.RoundMinutes(15, DateTimeExtensions.RoundingDirection.Down));
-      Assert.Equal(new DateTime(2024, 1, 1, 10, 0, 0), time.RoundMinutes(15, DateTimeExtensions.RoundingDirection.Nearest));
-      Assert.Equal(new DateTime(2024, 1, 1, 10, 15, 0), time.AddMinutes(1).RoundMinutes(15, DateTimeExtensions.RoundingDirection.Nearest));
+      Assert.Equal(new DateTime(2024, 1, 1, 10, 15, 0), time.RoundMinutes(15, DateTimeExtensions.RoundingDirection.Nearest));
+      Assert.Equal(new DateTime(2024, 1, 1, 10, 0, 0), time.AddMinutes(-1).RoundMinutes(15, DateTimeExtensions.RoundingDirection.Nearest));
+      Assert.Equal(new DateTime(2024, 1, 1, 10, 8, 0), time.RoundMinutes(1, DateTimeExtensions.RoundingDirection.Nearest));
       Assert.Equal(new DateTime(2024, 1, 1, 10, 7, 0), time.RoundMinute());
     }
 

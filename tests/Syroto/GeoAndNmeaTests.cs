@@ -55,6 +55,8 @@ namespace syroto.Tests.Syroto
       Assert.Equal(47.25, GeoHelper.GradMinSekNnnToGrad(471500000));
       Assert.Equal(0.5, GeoHelper.RadToDeg(GeoHelper.DegToRad(0.5)), 12);
       Assert.Equal("48°7'12.000\"", Nmea.GradToGradMinSek(48.12));
+      Assert.Equal("10°21'0.000\"", Nmea.GradToGradMinSek(10.35));
+      Assert.Equal("84200000", GeoHelper.GradToGradMinSekNnn(8.7));
     }
 
     [Fact]
@@ -62,6 +64,7 @@ namespace syroto.Tests.Syroto
     {
       Assert.Equal(2887038, Nmea.NmeaToInt("4807.038", "N"));
       Assert.Equal(-2887038, Nmea.NmeaToInt("4807.038", "S"));
+      Assert.Equal(2881005, Nmea.NmeaToInt("4801.005", "N"));
       Assert.Equal(48 + 7.038 / 60, Nmea.NmeaToDouble("4807.038", "E"), 12);
       Assert.Equal(-(11 + 31.5 / 60), Nmea.NmeaToDouble("01131.500", "W"), 12);
       Assert.Throws<ArgumentOutOfRangeException>(() => Nmea.NmeaToInt("4807", "N"));
@@ -74,6 +77,7 @@ namespace syroto.Tests.Syroto
       Assert.Equal("4807.50000,S", Nmea.DoubleToNmea(-2887.5, true));
       Assert.Equal("4807.50000,W", Nmea.DoubleToNmea(-2887.5, false));
       Assert.Equal("4807.50000,E", Nmea.DoubleToNmea(2887.5, false));
+      Assert.Equal("4800.02800,N", Nmea.DoubleToNmea(2880.028, true));
       Assert.Equal("4807.5000", Nmea.MinutenToNmea(2887.5));
     }
 

@@ -32,6 +32,7 @@ namespace syroto.Tests.Syroto
       Assert.Equal(0x29B1, Hashing.GenCrc16CCITT(check));
       Assert.Equal(0xCBF43926u, Hashing.GenCrc32(check));
       Assert.Equal(0x29B1, new Hashing.Crc16CCITT().ComputeChecksum("123456789"));
+      Assert.Equal(0x31C3, new Hashing.Crc16CCITT(0x0000, 0x1021).ComputeChecksum(check));
     }
 
     [Fact]

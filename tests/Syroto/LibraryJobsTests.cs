@@ -19,7 +19,7 @@ namespace syroto.Tests.Syroto
   public class Gelenkbus : Fahrzeug { public int Tueren; }
   public class Depot { public List<Fahrzeug> Fahrzeuge = new List<Fahrzeug>(); }
 
-  public class Ort { public string Name { get; set; } }
+  public class Ort { public string Name { get; set; } public Haltestelle Halt; }
   public class Haltestelle
   {
     public string Name = "Markt";
@@ -70,6 +70,7 @@ namespace syroto.Tests.Syroto
     public void LogWritesNestedMembersAndGetNestedMemberValueFollowsADottedPath()
     {
       var halt = new Haltestelle { Ort = new Ort { Name = "Jena" }, Wert = 7 };
+      halt.Ort.Halt = halt;
 
       string output = CaptureConsole(() => halt.Log());
 
@@ -78,6 +79,9 @@ namespace syroto.Tests.Syroto
       Assert.Contains("    Name: Jena", output);
       Assert.Contains("  Wert: 7", output);
       Assert.Contains("  Name: Markt", output);
+      Assert.Contains("    Halt: (back reference)", output);
+      Assert.Contains("  Ort: null", CaptureConsole(() => new Haltestelle().Log()));
+      Assert.DoesNotContain("Ort", CaptureConsole(() => new Haltestelle().Log(new[] { "Ort" })));
       Assert.Equal("Jena", halt.GetNestedMemberValue("Ort.Name"));
       Assert.Null(new Haltestelle().GetNestedMemberValue("Ort.Name"));
     }
@@ -133,6 +137,9 @@ namespace syroto.Tests.Syroto
       Assert.All(bayern, f => Assert.Equal(Feiertag.Land.Bayern, f.AktuellesLand));
       Assert.DoesNotContain(berlin, f => f.Name == "Fronleichnam" || f.Name == "Heilige Drei Könige");
       Assert.Contains(berlin, f => f.Name == "Internationaler Frauentag" && f.Datum == new DateTime(2024, 3, 8));
+      Assert.Contains(Feiertag.BerechneFeiertage(new DateTime(2017, 10, 31), new DateTime(2017, 10, 31), Feiertag.Land.Bayern), f => f.Name == "Reformationstag");
+      Assert.Equal(new[] { new DateTime(2020, 5, 8), new DateTime(2025, 5, 8) }, Feiertag.BerechneFeiertage(new DateTime(2019, 1, 1), new DateTime(2026, 12, 31), Feiertag.Land.Berlin)
+        .Where(f => f.Name == "Tag der Befreiung").Select(f => f.Datum));
       Assert.Throws<Exception>(() => Feiertag.BerechneFeiertage(ende, start, Feiertag.Land.Berlin));
     }
 

@@ -35,6 +35,7 @@ namespace syroto.DataStructures
             Beweglich(ostern, "Ostersonntag", Feiertag.Land.Brandenburg);
             Beweglich(ostern.AddDays(1), "Ostermontag", alle);
             Fest(new DateTime(jahr, 5, 1), "Tag der Arbeit", alle);
+            Fest(new DateTime(jahr, 5, 8), "Tag der Befreiung", jahr == 2020 || jahr == 2025 ? new[] { Feiertag.Land.Berlin } : new Feiertag.Land[0]);
             Beweglich(ostern.AddDays(39), "Christi Himmelfahrt", alle);
             Beweglich(ostern.AddDays(49), "Pfingstsonntag", Feiertag.Land.Brandenburg);
             Beweglich(ostern.AddDays(50), "Pfingstmontag", alle);
@@ -43,7 +44,8 @@ namespace syroto.DataStructures
             Fest(new DateTime(jahr, 8, 15), "Mariä Himmelfahrt", Feiertag.Land.Saarland, Feiertag.Land.Bayern);
             Fest(new DateTime(jahr, 9, 20), "Weltkindertag", jahr >= 2019 ? new[] { Feiertag.Land.Thüringen } : new Feiertag.Land[0]);
             Fest(new DateTime(jahr, 10, 3), "Tag der Deutschen Einheit", alle);
-            Fest(new DateTime(jahr, 10, 31), "Reformationstag", reformationstag.ToArray());
+            // 2017, zum 500. Jahrestag der Reformation, einmalig in allen Ländern
+            Fest(new DateTime(jahr, 10, 31), "Reformationstag", jahr == 2017 ? alle : reformationstag.ToArray());
             Fest(new DateTime(jahr, 11, 1), "Allerheiligen", Feiertag.Land.Baden_Würtenberg, Feiertag.Land.Bayern,
                 Feiertag.Land.Nordrhein_Westfalen, Feiertag.Land.Rheinland_Pfalz, Feiertag.Land.Saarland);
             Beweglich(bettag, "Buß- und Bettag", Feiertag.Land.Sachsen);

@@ -73,7 +73,7 @@ namespace syroto.Extensions
           dtSinceEpoch = dt.Subtract(DateTime.MinValue);
           break;
         default:
-          dtSinceEpoch = dt.Subtract(DateTime.MinValue).Add(new TimeSpan(0, minutes / 2, 0));
+          dtSinceEpoch = dt.Subtract(DateTime.MinValue).Add(TimeSpan.FromMinutes(minutes / 2.0));
           break;
       }
       // Works in whole minutes since DateTime.MinValue, so seconds are dropped. minutes must be

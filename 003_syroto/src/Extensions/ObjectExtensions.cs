@@ -19,6 +19,12 @@ namespace syroto.Extensions
     private static void LogObject(String prefix, MemberInfo sourceMember, Object parent,
                                   Object obj, Dictionary<String, String> exclusionList)
     {
+      // Exclusions match member names only. Top-level values and collection items are never
+      // excluded.
+      if (sourceMember != null)
+        if (exclusionList != null)
+          if (exclusionList.ContainsKey(sourceMember.Name))
+            return;
       if (obj == null)
       {
         if (sourceMember != null)
@@ -27,12 +33,6 @@ namespace syroto.Extensions
           CommonLogger.Log("{0}Value: null", prefix);
         return;
       }
-      // Exclusions match member names only. Top-level values and collection items are never
-      // excluded.
-      if (sourceMember != null)
-        if (exclusionList != null)
-          if (exclusionList.ContainsKey(sourceMember.Name))
-            return;
       Type objType = obj.GetType();
       // A Type instance reports RuntimeType from GetType, so the name check is what catches it.
       if ((objType == typeof(Type)) || (objType.Name == "RuntimeType"))
@@ -83,9 +83,9 @@ namespace syroto.Extensions
         foreach (MemberInfo subMember in subMembers)
         {
           object subObj = subMember.GetMemberValue(obj);
-          // Only the direct parent is compared, by reference.
-          if (subObj == parent)
-            CommonLogger.Log("{0}{1}: (back reference)", prefix, subMember.Name);
+          // Only the direct parent is compared, by reference; null members are logged as null.
+          if (subObj != null && subObj == parent)
+            CommonLogger.Log("{0}  {1}: (back reference)", prefix, subMember.Name);
           else
             LogObject(prefix + "  ", subMember, obj, subObj, exclusionList);
         }

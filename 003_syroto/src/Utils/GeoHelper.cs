@@ -184,14 +184,15 @@ namespace syroto.Utils
         public static string GradToGradMinSekNnn(double value)
         {
             // omit Negative Decimals:
-            int ganze = (int)value;
+            // Rounded to thousandths of a second before the value is split into its parts.
+            long tausendstel = (long)Math.Round(value * 3600000);
+            int ganze = (int)(tausendstel / 3600000);
             // For negative input every part is negative, so the format string prints a minus sign
             // inside the minute and second fields as well.
-            double reste = (value - ganze) * 60;
-            int Minute = (int)reste;
+            int Minute = (int)(tausendstel % 3600000 / 60000);
             // Seconds are stored in thousandths, as 5 digits. This is the inverse layout of
             // GradMinSekNnnToGrad.
-            int Sekunde = (int)((reste - Minute) * 60000);
+            int Sekunde = (int)(tausendstel % 60000);
             // If no Negative Decimals
             return String.Format("{0}{1:00}{2:00000}", ganze, Minute, Sekunde);
         }

@@ -230,8 +230,7 @@ namespace syroto.Utils
         public class Crc16CCITT
         {
             /// <summary>
-            /// The start value passed here is stored, but ComputeChecksum always starts from
-            /// 0xFFFF, so a custom start value has no effect.
+            /// ComputeChecksum starts from the start value passed here (default 0xFFFF).
             /// </summary>
             public Crc16CCITT() : this(0xFFFF, 0x1021) { }
             private uint polynom = (uint)0x1021;
@@ -246,9 +245,9 @@ namespace syroto.Utils
 
             public ushort ComputeChecksum(String message)
             {
-                // A null or empty message returns 0xFFFF. Non-empty text is encoded with the
+                // A null or empty message returns the start value. Non-empty text is encoded with the
                 // system ANSI code page, so the result depends on the machine's locale.
-                uint actualCrcCode = 0xFFFF;
+                uint actualCrcCode = startValue;
 
                 if (!String.IsNullOrEmpty(message))
                 {
@@ -261,7 +260,7 @@ namespace syroto.Utils
 
             public ushort ComputeChecksum(byte[] message)
             {
-                uint actualCrcCode = 0xFFFF;
+                uint actualCrcCode = startValue;
 
                 if (message != null && message.Length > 0)
                 {

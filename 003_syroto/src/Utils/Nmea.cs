@@ -21,7 +21,7 @@ namespace syroto.Utils
 
             // The result is in thousandths of a minute. Example: "4807.038" gives 48·60000 + 7038
             // = 2887038.
-            int result = intpart * 60000 + (int)(1000 * doublePart);
+            int result = intpart * 60000 + (int)Math.Round(1000 * doublePart);
 
             if (direction == "S" || direction == "W")
                 result *= -1;
@@ -56,21 +56,16 @@ namespace syroto.Utils
         public static string DoubleToNmea(double value, bool isLatitude)
         {
             // The input here is in minutes, not degrees. Example: 2887.5 minutes gives
-            // "4807.50000,N".
-            int intValue = (int)value / 60;
-            double doubleValue = value - (intValue * 60);
-            
-            if (intValue < 0)
-                intValue *= -1;
-            if (doubleValue < 0)
-                doubleValue *= -1;
-            int intRest = (int)doubleValue;
+            // "4807.50000,N". It is rounded to the hundred-thousandths of a minute written below.
+            long hunderttausendstel = (long)Math.Round(Math.Abs(value) * 100000);
+            int intValue = (int)(hunderttausendstel / 6000000);
+            int intRest = (int)(hunderttausendstel / 100000 % 60);
 
             // The sign of the input only selects the hemisphere letter; the digits themselves are
             // written as absolute values.
             char direction = isLatitude ? (value < 0 ? 'S' : 'N') : (value < 0 ? 'W' : 'E');
 
-            return String.Format("{0}{1:D2}.{2:D5},{3}", intValue, intRest, (int)((doubleValue - intRest) * 100000), direction);
+            return String.Format("{0}{1:D2}.{2:D5},{3}", intValue, intRest, hunderttausendstel % 100000, direction);
         }
 
         /// <summary>
@@ -125,10 +120,11 @@ namespace syroto.Utils
         public static string GradToGradMinSek(double d)
         {
             // omit Negative Decimals:
-            int ganze = (int)d;
-            double reste = (d - ganze) * 60;
-            int minute = (int)reste;
-            double sekunde = ((reste - minute) * 60);
+            // Rounded to the thousandths of a second that the result writes.
+            long tausendstel = (long)Math.Round(d * 3600000);
+            int ganze = (int)(tausendstel / 3600000);
+            int minute = (int)(tausendstel % 3600000 / 60000);
+            double sekunde = tausendstel % 60000 / 1000.0;
 
             return String.Format("{0}°{1}'{2:F3}\"", ganze, minute, sekunde);
         }

@@ -217,6 +217,9 @@ namespace syroto.Garlador.Display.UserControls.Sonderinformation
             aktualisierungstimer.Tick += new EventHandler(Aktualisierung_Tick);
             aktualisierungstimer.Interval = new TimeSpan(0, 0, 0, 0, 250);
             aktualisierungstimer.Start();
+            // Stopped while the control is out of the visual tree, started again when it returns.
+            Unloaded += (s, e) => aktualisierungstimer.Stop();
+            Loaded += (s, e) => aktualisierungstimer.Start();
         }
         #endregion
         #region private Functions

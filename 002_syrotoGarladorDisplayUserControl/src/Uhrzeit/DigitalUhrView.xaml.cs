@@ -53,6 +53,9 @@ namespace syroto.Garlador.Display.UserControls.Uhrzeit
             // behind.
             timer.Tick += this.TimerTick;
             timer.Start();
+            // Stopped while the clock is out of the visual tree, started again when it returns.
+            Unloaded += (s, e) => timer.Stop();
+            Loaded += (s, e) => timer.Start();
         }
         #endregion
 

@@ -38,6 +38,10 @@ namespace syroto.Garlador.Display.UserControls.Abfahrtsmonitor.Converters {
         log.ErrorFormat("eVTypToDrawingImage Error: Value 1 is not AbfahrtsmonitorZeileViewModel: {0}", ex.Message);
         return null;
       }
+      // A row whose data context is not set yet passes null, which the cast lets through.
+      if (azvm == null) {
+        return null;
+      }
       string typ = azvm.VTyp.ToString().ToLower();
       string abfahrtin = azvm.AbfahrtIn;
 

@@ -72,9 +72,9 @@ namespace syroto.Tests.Syroto
     {
       Assert.Equal(10.0, Converting.KmhToKnoten(18.52), 10);
       Assert.Equal(18.52, Converting.KnotenToKmh(10), 10);
-      Assert.Equal(273.16, Converting.CToK(0), 10);
+      Assert.Equal(273.15, Converting.CToK(0), 10);
       Assert.Equal(0.0, Converting.Hoehe_dp(15, 1013.25, 1013.25), 10);
-      Assert.Equal(288.16 * 287.0 / 9.81 * Math.Log(2), Converting.Hoehe_dp(15, 1000, 500), 6);
+      Assert.Equal(288.15 * 287.0 / 9.81 * Math.Log(2), Converting.Hoehe_dp(15, 1000, 500), 6);
     }
 
     [Fact]
@@ -89,6 +89,9 @@ namespace syroto.Tests.Syroto
       Assert.Equal(2, parameters.Count);
       Assert.Equal("60", parameters["timespan"]);
       Assert.Equal("Bus Tram", parameters["product"]);
+      parameters = TextUtils.ExtractUriRequestParameter("http://host/suche?text=Bus%26Bahn%3Dgut&n=1");
+      Assert.Equal("Bus&Bahn=gut", parameters["text"]);
+      Assert.Equal(2, parameters.Count);
     }
 
     [Fact]

@@ -27,6 +27,7 @@ namespace syroto.Tests.Syroto
       Assert.Equal(Montag.AddDays(7), freitag.AddWorkdays(1));
       Assert.Equal(Montag.AddDays(14), freitag.AddWorkdays(6));
       Assert.Equal(Montag.AddDays(2), Montag.AddWorkdays(2));
+      Assert.Equal("2024/01/03 14:05:00", Montag.AddDays(2).AddMinutes(845).ToSqlString());
       Assert.Equal(freitag, freitag.AddWorkdays(-3));
     }
 
@@ -94,6 +95,8 @@ namespace syroto.Tests.Syroto
       Assert.True("L8".ContainsDigits());
       Assert.True("a\tb".ContainsControlChars());
       Assert.False("ab".ContainsControlChars());
+      Assert.False("Б".ContainsControlChars());
+      Assert.Equal("Б", "Б".EscapeWhiteChars());
       Assert.Equal("Linie", "linie".MakeFirstLetterCapital());
     }
 

@@ -18,6 +18,7 @@ namespace syroto.Tests.Syroto
       Assert.InRange(metres, 504000, 506000);
       Assert.True(GeoHelper.IsPointInCircle(new GeoCoordinate(11.582, 48.1351), new GeoCoordinate(13.405, 52.52), 510000));
       Assert.False(GeoHelper.IsPointInCircle(new GeoCoordinate(11.582, 48.1351), new GeoCoordinate(13.405, 52.52), 500000));
+      Assert.True(GeoHelper.IsPointInCircle(new GeoCoordinate(13.405, 0.08), new GeoCoordinate(13.405, 0.08), 1));
     }
 
     [Fact]

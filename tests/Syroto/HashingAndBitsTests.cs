@@ -25,6 +25,29 @@ namespace syroto.Tests.Syroto
     }
 
     [Fact]
+    public void ShaHashesFromSeveralThreadsAtOnce()
+    {
+      int wrong = 0;
+      var threads = Enumerable.Range(0, 4).Select(t => new System.Threading.Thread(() =>
+      {
+        for (int i = 0; i < 2000; i++)
+        {
+          byte[] data = Encoding.UTF8.GetBytes(new string((char)('a' + t), 100 + i % 50));
+          try
+          {
+            if (!Hashing.GetHash256(data).SequenceEqual(System.Security.Cryptography.SHA256.Create().ComputeHash(data))
+              || !Hashing.GetHash512(data).SequenceEqual(System.Security.Cryptography.SHA512.Create().ComputeHash(data)))
+              System.Threading.Interlocked.Increment(ref wrong);
+          }
+          catch (Exception) { System.Threading.Interlocked.Increment(ref wrong); }
+        }
+      })).ToList();
+      threads.ForEach(t => t.Start());
+      threads.ForEach(t => t.Join());
+      Assert.Equal(0, wrong);
+    }
+
+    [Fact]
     public void CrcsOfTheCheckString()
     {
       byte[] check = Encoding.ASCII.GetBytes("123456789");
@@ -90,7 +113,7 @@ namespace syroto.Tests.Syroto
       next = BitManipulation.SetBits(data, next, new[] { true, false, true });
       next = BitManipulation.SetBits(data, next, new byte[] { 0xAB, 0xCD });
       next = BitManipulation.SetBits(data, next, (byte)0x7F);
-      BitManipulation.SetBits(data, 64, 6, "Bus");
+      Assert.Equal(112, BitManipulation.SetBits(data, 64, 48, "Bus"));
 
       int start = 4;
       Assert.True(BitManipulation.GetBitAsBool(data, ref start));
@@ -101,6 +124,7 @@ namespace syroto.Tests.Syroto
       Assert.Equal("Bus", BitManipulation.GetBitsAsString(data, ref start, 48));
       Assert.Equal(112, start);
       Assert.Throws<Exception>(() => BitManipulation.SetBits(data, 0, 1, "123456789"));
+      Assert.Throws<Exception>(() => BitManipulation.SetBits(data, 0, 16, "Bus"));
     }
 
     [Fact]

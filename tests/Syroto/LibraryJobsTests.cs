@@ -18,6 +18,9 @@ namespace syroto.Tests.Syroto
   public class Fahrzeug { public string Name; }
   public class Gelenkbus : Fahrzeug { public int Tueren; }
   public class Depot { public List<Fahrzeug> Fahrzeuge = new List<Fahrzeug>(); }
+  public class Fuhrpark : Depot { }
+  public class Linie { public List<Fahrt> Fahrten = new List<Fahrt>(); }
+  public class Fahrt { public Linie Linie; }
 
   public class Ort { public string Name { get; set; } public Haltestelle Halt; }
   public class Haltestelle
@@ -64,6 +67,13 @@ namespace syroto.Tests.Syroto
       Assert.Equal("Solo", back.Fahrzeuge[0].Name);
       Assert.IsType<Fahrzeug>(back.Fahrzeuge[0]);
       Assert.Equal(4, Assert.IsType<Gelenkbus>(back.Fahrzeuge[1]).Tueren);
+
+      // A type first written without inheritance gets its own serializer with it later.
+      var fuhrpark = new Fuhrpark();
+      fuhrpark.Fahrzeuge.Add(new Fahrzeug { Name = "Solo" });
+      Assert.DoesNotContain("<Gelenkbuse>", XmlSerializing.SerializeToXml(fuhrpark));
+      fuhrpark.Fahrzeuge.Add(new Gelenkbus { Name = "Gelenk", Tueren = 4 });
+      Assert.Contains("<Gelenkbuse>", XmlSerializing.SerializeToXml(fuhrpark, true));
     }
 
     [Fact]
@@ -80,6 +90,10 @@ namespace syroto.Tests.Syroto
       Assert.Contains("  Wert: 7", output);
       Assert.Contains("  Name: Markt", output);
       Assert.Contains("    Halt: (back reference)", output);
+
+      var linie = new Linie();
+      linie.Fahrten.Add(new Fahrt { Linie = linie });
+      Assert.Contains("      Linie: (back reference)", CaptureConsole(() => linie.Log()));
       Assert.Contains("  Ort: null", CaptureConsole(() => new Haltestelle().Log()));
       Assert.DoesNotContain("Ort", CaptureConsole(() => new Haltestelle().Log(new[] { "Ort" })));
       Assert.Equal("Jena", halt.GetNestedMemberValue("Ort.Name"));
@@ -111,6 +125,7 @@ namespace syroto.Tests.Syroto
       Assert.Equal("Der Wert 99 des Attributes Wert liegt außerhalb des erlaubten Bereichs.", result.ErrorMessage);
       var ex = Assert.Throws<Exception>(() => new ValidateResult(new Haltestelle(), "Name", null));
       Assert.Contains("can not find attribute Name", ex.Message);
+      Assert.Equal("Der Wert  des Attributes Ort liegt außerhalb des erlaubten Bereichs.", new ValidateResult(new Haltestelle(), "Ort", null).ErrorMessage);
     }
 
     [Fact]
@@ -164,6 +179,8 @@ namespace syroto.Tests.Syroto
     {
       Assert.Equal("Server=db;Password=geheim",
         Configurations.AddDecryptedPasswordToConnectionString("Server=db;Password=" + Encrypt("geheim")));
+      Assert.Equal("Server=db;Password=geheim",
+        Configurations.AddDecryptedPasswordToConnectionString("Server=db;Password=" + Encrypt("geheim").ToLower()));
     }
 
     /// <summary>

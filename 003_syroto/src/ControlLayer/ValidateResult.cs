@@ -17,7 +17,7 @@ namespace syroto.ControlLayer
             {
                 if (errorMessage == null) {
                     if (MemberInfo != null) {
-                        return String.Format("Der Wert {0} des Attributes {1} liegt außerhalb des erlaubten Bereichs.", Value.ToString(), MemberInfo.Name);
+                        return String.Format("Der Wert {0} des Attributes {1} liegt außerhalb des erlaubten Bereichs.", Value, MemberInfo.Name);
                     } else {
                         return "Der Wert eines Attributes liegt außerhalb des erlaubten Bereichs.";
                     }

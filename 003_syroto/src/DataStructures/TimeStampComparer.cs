@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace syroto.DataStructures
 {
@@ -7,7 +8,7 @@ namespace syroto.DataStructures
     {
         /// <summary>
         /// Orders by TimeStamp, and x and y must not be null. Distinct items with equal stamps
-        /// return -1 in either order.
+        /// are ordered by their identity hash, so the order is the same both ways round.
         /// </summary>
         public override int Compare(T x, T y) {
             int timeCmp = x.TimeStamp.CompareTo(y.TimeStamp);
@@ -18,9 +19,10 @@ namespace syroto.DataStructures
 
             // if the time stamps are equal, we need a way
             // to decide whether these are really the same item
-            if (x != y)
-                return -1;
-            else
+            if (x != y) {
+                int hashCmp = RuntimeHelpers.GetHashCode(x).CompareTo(RuntimeHelpers.GetHashCode(y));
+                return hashCmp != 0 ? hashCmp : -1;
+            } else
                 return 0;
         }
     }

@@ -75,7 +75,8 @@ namespace syroto.DesignPattern
     #region Queue operations
     public void ObservableEnqueue(T item)
     {
-      this.Enqueue(item);
+      lock(this)
+        this.Enqueue(item);
       Signal();
     }
 

@@ -8,7 +8,7 @@ namespace syroto.Extensions
   {
     public static string ToSqlString(this DateTime dateTime)
     {
-      return dateTime.ToString("yyyy/dd/MM HH:mm:ss");
+      return dateTime.ToString("yyyy/MM/dd HH:mm:ss");
     }
 
     public static bool IsWorkingDay(this DateTime dateTime)

@@ -108,7 +108,8 @@ namespace syroto.Extensions
 
     public static Boolean ContainsBit(this Int32 value, Byte bit)
     {
-      return ((value & (1 << bit)) > 0);
+      // != 0, so bit 31, the sign bit, is also found.
+      return ((value & (1 << bit)) != 0);
     }
 
     public static Boolean ContainsBit(this UInt32 value, Byte bit)

@@ -14,9 +14,10 @@ namespace syroto.Extensions
     #region Object logging
     /// <summary>
     /// Writes obj and its members recursively, indenting two spaces per level. The order of checks
-    /// matters, because later branches rely on earlier ones having returned.
+    /// matters, because later branches rely on earlier ones having returned. parents holds the
+    /// objects and collections above obj.
     /// </summary>
-    private static void LogObject(String prefix, MemberInfo sourceMember, Object parent,
+    private static void LogObject(String prefix, MemberInfo sourceMember, List<Object> parents,
                                   Object obj, Dictionary<String, String> exclusionList)
     {
       // Exclusions match member names only. Top-level values and collection items are never
@@ -69,7 +70,7 @@ namespace syroto.Extensions
         else
           CommonLogger.Log("{0}Values:", prefix);
         foreach (object collItem in (System.Collections.IEnumerable)obj)
-          LogObject(prefix + "  ", null, obj, collItem, exclusionList);
+          LogObject(prefix + "  ", null, new List<Object>(parents) { obj }, collItem, exclusionList);
         return;
       }
       if ((objType.IsClass && objType != typeof(String)) || containerItem)
@@ -83,22 +84,23 @@ namespace syroto.Extensions
         foreach (MemberInfo subMember in subMembers)
         {
           object subObj = subMember.GetMemberValue(obj);
-          // Only the direct parent is compared, by reference; null members are logged as null.
-          if (subObj != null && subObj == parent)
+          // The object itself and all above it are compared, by reference; null members are
+          // logged as null.
+          if (subObj != null && (subObj == obj || parents.Any(p => p == subObj)))
             CommonLogger.Log("{0}  {1}: (back reference)", prefix, subMember.Name);
           else
-            LogObject(prefix + "  ", subMember, obj, subObj, exclusionList);
+            LogObject(prefix + "  ", subMember, new List<Object>(parents) { obj }, subObj, exclusionList);
         }
       }
     }
 
     public static void Log(this Object obj)
-    { LogObject("", null, null, obj, null); }
+    { LogObject("", null, new List<Object>(), obj, null); }
 
     public static void Log(this Object obj, String text)
     { 
       CommonLogger.Log(text);
-      LogObject("  ", null, null, obj, null);
+      LogObject("  ", null, new List<Object>(), obj, null);
     }
 
     /// <summary>
@@ -109,7 +111,7 @@ namespace syroto.Extensions
       Dictionary<String, String> exclusionList = new Dictionary<String, String>();
       foreach (String exclusion in exclusions)
         exclusionList.Add(exclusion, exclusion);
-      LogObject("", null, null, obj, exclusionList);
+      LogObject("", null, new List<Object>(), obj, exclusionList);
     }
     #endregion
 

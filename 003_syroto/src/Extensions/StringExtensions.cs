@@ -26,7 +26,7 @@ namespace syroto.Extensions
     public static Boolean ContainsControlChars(this String text)
     {
       foreach (Char c in text)
-        if (((Byte)c) < 0x20)
+        if (c < 0x20)
           return true;
       return false;
     }
@@ -41,10 +41,10 @@ namespace syroto.Extensions
 
     #region MakeFirstLetterCapital
     /// <summary>
-    /// Throws on an empty string. ToUpper uses the current culture.
+    /// An empty string stays empty. ToUpper uses the current culture.
     /// </summary>
     public static String MakeFirstLetterCapital(this String text)
-    { return text.Substring(0, 1).ToUpper() + text.Substring(1); }
+    { return text.Length == 0 ? text : text.Substring(0, 1).ToUpper() + text.Substring(1); }
     #endregion
 
     #region EscapeWhiteChars
@@ -56,7 +56,7 @@ namespace syroto.Extensions
       var resultBuilder = new StringBuilder(text.Length);
       foreach (Char c in text)
       {
-        if (((Byte)c) < 0x20)
+        if (c < 0x20)
           resultBuilder.Append(String.Format("<0x{0}>", ((Byte)c).ToString("X2")));
         else
           resultBuilder.Append(c);

@@ -245,12 +245,16 @@ namespace syroto.Logging
                             }
                         }
 
-                        if (threadProcessLogQueue == null)
+                        // Started lazily on the first debug-box message, under the queue's lock so
+                        // that two threads logging at once start only one worker. It is a
+                        // background thread so it does not keep the process alive.
+                        lock (queueLogs)
                         {
-                            // Started lazily on the first debug-box message. It is a background
-                            // thread so it does not keep the process alive.
-                            threadProcessLogQueue = new Thread(ProcessLogQueue) { IsBackground = true };
-                            threadProcessLogQueue.Start();
+                            if (threadProcessLogQueue == null)
+                            {
+                                threadProcessLogQueue = new Thread(ProcessLogQueue) { IsBackground = true };
+                                threadProcessLogQueue.Start();
+                            }
                         }
                         // The queue is shared with ProcessLogQueue. The enqueue and the signal
                         // happen under the same lock, so the worker sees the entry once woken.
@@ -339,10 +343,10 @@ namespace syroto.Logging
                 StringBuilder sb = null;
                 // Consecutive entries of the same colour are merged into one Invoke. For example,
                 // three Info lines in a row become one append.
-                if (queueLogs.Count > 0 && queueLogs.Peek().Color == color)
+                if (NextLogHasColor(color))
                 {
                     sb = new StringBuilder(String.Format("{0}\r\n", log.Text));
-                    while (queueLogs.Count > 0 && queueLogs.Peek().Color == color)
+                    while (NextLogHasColor(color))
                     {
                         Monitor.Enter(queueLogs);
                         try
@@ -375,6 +379,17 @@ namespace syroto.Logging
                     Monitor.Exit(queueLogs);
                 }
                 
+            }
+        }
+
+        /// <summary>
+        /// Whether the next queued entry has this colour, read under the queue's lock.
+        /// </summary>
+        private static bool NextLogHasColor(Color color)
+        {
+            lock (queueLogs)
+            {
+                return queueLogs.Count > 0 && queueLogs.Peek().Color == color;
             }
         }
 

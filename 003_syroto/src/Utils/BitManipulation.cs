@@ -141,15 +141,14 @@ namespace syroto.Utils {
 		}
 
 		/// <summary>
-		/// length is a byte count here, but the returned position is start + length, as if it were
-		/// bits. Also, length * 8 is compared with the number of characters.
+		/// length is in bits, as in GetBitsAsString, so the encoded text may take length / 8 bytes.
 		/// </summary>
 		public static int SetBits(byte[] data, int start, int length, string value, string logName) {
 			int newStart = start + length;
-			if (value.Length > length * 8) {
+			if (System.Text.Encoding.Default.GetByteCount(value) > length / 8) {
 				throw new Exception(
-					string.Format("SetBitsAsString failed: string contains more than {0} chars ({1})",
-						length * 8, value));
+					string.Format("SetBitsAsString failed: string contains more than {0} bytes ({1})",
+						length / 8, value));
 			}
 
 			// The system default ANSI code page is used, so the bytes depend on the machine.

@@ -206,15 +206,12 @@ namespace syroto.Utils
             {
                 try
                 {
-                    // The key/value pairs are parsed from a lowercased copy, so the lookup key
-                    // "password" matches regardless of the casing used in the configuration.
-                    var keyValues = TextUtils.ExtractKeyValuePairs(connectionString.ToLower(), ";", "=");
+                    // The pairs keep the value's casing; the StringDictionary looks the key
+                    // "password" up regardless of the casing used in the configuration.
+                    var keyValues = TextUtils.ExtractKeyValuePairs(connectionString, ";", "=");
                     var pwHash = keyValues["password"].Trim();
                     var password = Tools.DecryptString(pwHash, CommonConstants.PasswordKey);
-                    // The match is made against the uppercased extracted value, so the replacement
-                    // only happens when the stored encrypted password is in upper case in the
-                    // original string; otherwise the string comes back unchanged.
-                    return connectionString.Replace(pwHash.ToUpper(), password);
+                    return connectionString.Replace(pwHash, password);
                 }
                 catch
                 {

@@ -328,7 +328,7 @@ namespace syroto.Utils {
 		}
 
 		public static double CToK(double T) {
-			return T + 273.16;
+			return T + 273.15;
 		}
 		/// <summary>
 		/// Barometric height from pressure ratio P0/p: T(K) * R / g * ln(P0/p), with R = 287 and g

@@ -107,8 +107,9 @@ namespace syroto.Utils
             // Umrechnung in Meter
             double TotalDistanceInM = EarthRadiusInKm * 1000;
             // Spherical law of cosines; the angle is in radians. Rounding can push the argument
-            // just above 1 for identical points, and Acos then returns NaN.
-            double angle = Math.Acos(Math.Sin(DegToRad(point1.Latitude)) * Math.Sin(DegToRad(point2.Latitude)) + Math.Cos(DegToRad(point1.Latitude)) * Math.Cos(DegToRad(point2.Latitude)) * Math.Cos(DegToRad(point2.Longitude) - DegToRad(point1.Longitude)));
+            // just past 1 for identical points (or -1 for opposite ones), so it is kept in range
+            // for Acos, which would return NaN.
+            double angle = Math.Acos(Math.Max(-1.0, Math.Min(1.0, Math.Sin(DegToRad(point1.Latitude)) * Math.Sin(DegToRad(point2.Latitude)) + Math.Cos(DegToRad(point1.Latitude)) * Math.Cos(DegToRad(point2.Latitude)) * Math.Cos(DegToRad(point2.Longitude) - DegToRad(point1.Longitude)))));
             return TotalDistanceInM * angle;
         }
 

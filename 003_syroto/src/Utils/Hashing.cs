@@ -10,9 +10,9 @@ namespace syroto.Utils
     public static class Hashing
     {
         /// <summary>
-        /// Shared hash instances are not thread-safe; concurrent calls to ComputeHash from several
-        /// threads can corrupt results.
+        /// Hash instances are not thread-safe, so each thread gets its own.
         /// </summary>
+        [ThreadStatic]
         static SHA256Managed sha256;
         /// <summary>
         /// SHA256 Algorithumus
@@ -71,6 +71,7 @@ namespace syroto.Utils
             return Convert.ToBase64String(GetHash256(hashData));
         }
 
+        [ThreadStatic]
         static SHA512Managed sha512;
         /// <summary>
         /// SHA512 Algorithumus

@@ -89,10 +89,10 @@ namespace syroto.Utils {
         if (businessAssemblies == null) {
           try {
             businessAssemblies = new List<Assembly>();
-            // Searches the exe folder, not BusinessAssembliesPath. The entry assembly is added
-            // last.
+            // Searches BusinessAssembliesPath, relative to the exe folder. The entry assembly is
+            // added last.
             string[] dllfiles = Directory.GetFiles(
-              Tools.GetExePath(),
+              Path.Combine(Tools.GetExePath(), BusinessAssembliesPath),
               string.Format("{0}*.dll", BusinessAssembliesBasename));
             Assembly assembly;
             foreach (string dllfile in dllfiles) {
@@ -102,8 +102,9 @@ namespace syroto.Utils {
             businessAssemblies.Add(Assembly.GetEntryAssembly());
           }
           catch (Exception e) {
-            // Any load failure is rethrown with only the message; the list stays partly filled and
-            // is not reloaded.
+            // Any load failure is rethrown with only the message; the list is dropped, so the next
+            // read loads it again.
+            businessAssemblies = null;
             throw new Exception(string.Format("Failed to load assembly: {0}", e.Message));
           }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Windows.Forms;
 using System.Collections.Specialized;
 using System.Text.RegularExpressions;
@@ -20,22 +21,23 @@ namespace syroto.Utils
             externSeparators = Regex.Escape(externSeparators);
             internSeparators = Regex.Escape(internSeparators);
             // Matches key<sep>value until the next outer separator. An empty value is still added,
-            // and a repeated key makes StringDictionary.Add throw, which is caught in
-            // AddDecryptedPasswordToConnectionString.
+            // and of a repeated key the last value counts.
             Regex r = new Regex(String.Format("(?<key>[^{0}]+)[{1}](?<value>[^{0}]*)", externSeparators, internSeparators));
             MatchCollection m = r.Matches(text);
             foreach (Match mt in m)
             {
-                stringDict.Add(mt.Groups["key"].Value, mt.Groups["value"].Value);
+                stringDict[mt.Groups["key"].Value] = mt.Groups["value"].Value;
             }
             return stringDict;
         }
 
         public static StringDictionary ExtractUriRequestParameter(string uri)
         {
-            // The URI is unescaped before splitting, so an encoded '&' or '=' in a value will
-            // split it wrongly.
-            return ExtractKeyValuePairs(Uri.UnescapeDataString(uri), "?&", "=");
+            // Split first, then unescaped, so an encoded '&' or '=' stays inside its value.
+            StringDictionary parameters = new StringDictionary();
+            foreach (DictionaryEntry pair in ExtractKeyValuePairs(uri, "?&", "="))
+                parameters[Uri.UnescapeDataString((string)pair.Key)] = Uri.UnescapeDataString((string)pair.Value);
+            return parameters;
         }
 
         /// <summary>
@@ -80,19 +82,17 @@ namespace syroto.Utils
             int length = text.Length;
             String resultText;
 
-            // Drops one character per pass until the text fits, so the cost grows with length. The
-            // loop throws once the length goes negative, which happens when even the empty string
-            // is wider than maxWidth.
+            // Drops one character per pass until the text, with the "..." of a cut text, fits, so
+            // the cost grows with length. It stops at the empty text, when even "..." alone is
+            // wider than maxWidth.
             do
             {
                 resultText = text.Substring(0, length);
-                width = TextRenderer.MeasureText(resultText, font).Width;
+                width = TextRenderer.MeasureText(resultText.Length < text.Length ? resultText + "..." : resultText, font).Width;
                 length--;
             }
-            while (width > maxWidth);
+            while (width > maxWidth && length >= 0);
 
-            // The width of the "..." is not included in the measurement, so the result can be
-            // wider than maxWidth.
             if (resultText.Length < text.Length)
                 resultText = resultText + "...";
 
@@ -106,7 +106,8 @@ namespace syroto.Utils
         /// <returns></returns>
         public static String MakeFirstLetterCapital(String text)
         {
-            // Empty text throws in Substring.
+            if (text.Length == 0)
+                return text;
             return text.Substring(0, 1).ToUpper() + text.Substring(1);
         }
     }

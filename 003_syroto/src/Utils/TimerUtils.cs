@@ -74,8 +74,8 @@ namespace syroto.Utils
 
         public static string TimeSpanToString(TimeSpan timeSpan)
         {
-            // Hours only, without days, so spans of 24 hours or more wrap in the output.
-            return String.Format("{0}:{1:00}:{2:00}.{3:000}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds);
+            // All hours, days included, so spans of 24 hours or more do not wrap.
+            return String.Format("{0}:{1:00}:{2:00}.{3:000}", (int)timeSpan.TotalHours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds);
         }
 
         /// <summary>
@@ -197,6 +197,9 @@ namespace syroto.Utils
         {
             HiPerfTimer timer = GetSummaryTimer(name);
             timer.Stop();
+            // Stopped already, so the next StartNextSummaryTimer or StopLastSummaryTimer leaves it.
+            if (timer == lastStartedSumTimer)
+                lastStartedSumTimer = null;
         }
 
         public static void StopLastSummaryTimer()

@@ -17,9 +17,10 @@ namespace syroto.Utils
     public static class XmlSerializing
     {
         /// <summary>
-        /// Every serializer instance the pool contains is dedicated to a unique type.
+        /// Every serializer instance the pool contains is dedicated to a unique type, plain or with
+        /// derived types.
         /// </summary>
-        static Dictionary<Type, XmlSerializer> xmlSerializers = new Dictionary<Type, XmlSerializer>();
+        static Dictionary<Tuple<Type, bool>, XmlSerializer> xmlSerializers = new Dictionary<Tuple<Type, bool>, XmlSerializer>();
 
         /// <summary>
         /// Classes ans derived classes get stored to this map when using auto dervived class detection.
@@ -201,15 +202,17 @@ namespace syroto.Utils
         }
 
         /// <summary>
-        /// Serializers are cached by type only. The first call for a type fixes its inheritance
-        /// handling, and later calls with another listDerivedTypes get that same cached serializer.
+        /// Serializers are cached by type and by whether derived types are handled. The first call
+        /// with derived types fixes them for the type, and later calls with another non-null
+        /// listDerivedTypes get that same cached serializer.
         /// </summary>
         static XmlSerializer CreateXmlSerializer( Type type, IEnumerable<IEnumerable<Type>> listDerivedTypes )
         {
             XmlSerializer serializer;
+            var key = Tuple.Create( type, listDerivedTypes != null );
 
-            if ( xmlSerializers.ContainsKey( type ) )
-                serializer = xmlSerializers[ type ];
+            if ( xmlSerializers.ContainsKey( key ) )
+                serializer = xmlSerializers[ key ];
             else
             {
                 // A null list means plain serialization, an empty list means automatic discovery,
@@ -242,7 +245,7 @@ namespace syroto.Utils
                 else
                     serializer = new XmlSerializer( type );
 
-                xmlSerializers.Add( type, serializer );
+                xmlSerializers.Add( key, serializer );
             }
 
             return serializer;
@@ -309,15 +312,15 @@ namespace syroto.Utils
 
             Type type = obj.GetType();
 
-            // The file is overwritten, not appended to. If serialization throws, the writer is not
-            // closed, so the file handle stays open until the writer is finalized.
-            TextWriter writer = new StreamWriter( path, false, encoding );
-            XmlSerializer serializer = CreateXmlSerializer( type, listDerivedTypes );
+            // The file is overwritten, not appended to. The writer is closed even if serialization
+            // throws.
+            using ( TextWriter writer = new StreamWriter( path, false, encoding ) )
+            {
+                XmlSerializer serializer = CreateXmlSerializer( type, listDerivedTypes );
 
-            if ( serializer != null )
-                serializer.Serialize( writer, obj );
-
-            writer.Close();
+                if ( serializer != null )
+                    serializer.Serialize( writer, obj );
+            }
         }
 
         // ------------------------------------------------------------------------
@@ -456,11 +459,10 @@ namespace syroto.Utils
             {
                 // The encoding passed in only acts as the fallback when there is no byte order
                 // mark, because StreamReader detects one by default.
-                TextReader reader = new StreamReader( path, encoding != null ? encoding : Encoding.Default );
-                // If Deserialize throws, the reader is not closed.
-                T ret = (T)serializer.Deserialize( reader );
-                reader.Close();
-                return ret;
+                using ( TextReader reader = new StreamReader( path, encoding != null ? encoding : Encoding.Default ) )
+                {
+                    return (T)serializer.Deserialize( reader );
+                }
             }
 
             return default( T );

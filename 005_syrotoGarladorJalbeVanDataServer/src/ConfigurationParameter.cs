@@ -31,8 +31,8 @@ namespace syroto.Garlador.JalbeVan.DataServer
         public static string DefaultDisplayTitle { get; set; }
 
         /// <summary>
-        /// Must run before any widget-based property is read. A failed load is logged only, so
-        /// callers get no exception here.
+        /// Must run before any widget-based property is read. A failed load is logged and the
+        /// built-in defaults are used, so callers get no exception here.
         /// </summary>
         public static void Initialize()
         {
@@ -43,16 +43,17 @@ namespace syroto.Garlador.JalbeVan.DataServer
             catch (Exception ex)
             {
                 CommonLogger.LogError("Fehler beim Laden der Systemkonfiguration: {0}", ex.Message);
+                widgetSettings = WidgetSettings.DefaultSettings;
             }
         }
 
         private static WidgetSettings GetWidgetSettings()
         {
             // A missing file is not an error; the built-in defaults are used instead, with a
-            // warning.
+            // warning. So they are for a file that FromXmlFile can't read.
             if(File.Exists(WidgetSettingsFilename))
             {
-                return WidgetSettings.FromXmlFile(WidgetSettingsFilename);
+                return WidgetSettings.FromXmlFile(WidgetSettingsFilename) ?? WidgetSettings.DefaultSettings;
             }
 
             CommonLogger.LogWarn("Fehler beim Laden der Systemkonfiguration: Datei nicht vorhanden!");

@@ -215,7 +215,7 @@ namespace syroto.Garlador.JalbeVan.DataServer
                     abfahrt.AbfahrtszeitText = (awi.Prognose == false && !string.IsNullOrEmpty(abfahrt.AbfahrtszeitText)) ? string.Format("({0})", abfahrt.AbfahrtszeitText) : abfahrt.AbfahrtszeitText;
 
                     CommonLogger.Log(log, "Abfahrt => Fahrt: {0}, Linie {1}, Fahrzeug {2}, Soll {3}, Prognose {4}, Richtung {5}, Abfahrt in {6}/{7} Min.",
-                        awi.FahrtID, abfahrt.AbfahrtID, abfahrt.Fahrzeugtyp, abfahrt.AbfahrtszeitSoll, abfahrt.AbfahrtszeitPrognose, abfahrt.RichtungsText, abfahrtRestzeitInMin, abfahrtRestzeit.TotalMinutes);
+                        awi.FahrtID, abfahrt.Liniennummer, abfahrt.Fahrzeugtyp, abfahrt.AbfahrtszeitSoll, abfahrt.AbfahrtszeitPrognose, abfahrt.RichtungsText, abfahrtRestzeitInMin, abfahrtRestzeit.TotalMinutes);
 
                     displayContent.ShowAbfahrtenHeader = true;
                     displayContent.ShowAbfahrtenFooter = false;

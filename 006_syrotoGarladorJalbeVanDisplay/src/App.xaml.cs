@@ -33,8 +33,8 @@ namespace syroto.Garlador.JalbeVan.Display
         private static WidgetSettings widgetSettings = null;
 
         /// <summary>
-        /// Any failure while loading is only logged; widgetSettings then stays null and every
-        /// Display property below throws NullReferenceException when read.
+        /// Any failure while loading is logged, and the built-in defaults are used, as for a
+        /// missing file.
         /// </summary>
         public static void Initialize()
         {
@@ -45,15 +45,17 @@ namespace syroto.Garlador.JalbeVan.Display
             catch (Exception ex)
             {
                 log.ErrorFormat("Fehler beim Laden der Systemkonfiguration: {0}", ex.Message);
+                widgetSettings = WidgetSettings.DefaultSettings;
             }
         }
 
         private static WidgetSettings GetWidgetSettings()
         {
             // A missing file is not an error: built-in defaults are used and only a warning is
-            // logged. A file that exists but cannot be parsed goes through FromXmlFile instead.
+            // logged. A file that exists but cannot be parsed is logged by FromXmlFile, and the
+            // defaults are used as well.
             if(System.IO.File.Exists(WidgetSettingsFilename))
-                return WidgetSettings.FromXmlFile(WidgetSettingsFilename);
+                return WidgetSettings.FromXmlFile(WidgetSettingsFilename) ?? WidgetSettings.DefaultSettings;
 
             log.Warn("Fehler beim Laden der Systemkonfiguration: Datei nicht vorhanden!");
             return WidgetSettings.DefaultSettings;

@@ -220,13 +220,6 @@ namespace syroto.Garlador.JalbeVan.Display.Views
                     bi.UriSource = new Uri(werbungImages[werbungIndex], UriKind.Absolute);
                     bi.EndInit();
                     imgWerbung.Source = bi;
-                    
-                    werbungIndex++;
-                    // Wraps to the first image after the last one.
-                    if (werbungIndex >= werbungImages.Count)
-                    {
-                        werbungIndex = 0;
-                    }
                 }
                 catch (Exception ex)
                 {
@@ -234,6 +227,16 @@ namespace syroto.Garlador.JalbeVan.Display.Views
                     if (ex.InnerException != null)
                     {
                         log.ErrorFormat("LoadNextWerbung Fehler InnerException: {0}", ex.InnerException.Message);
+                    }
+                }
+                finally
+                {
+                    // Also after an unreadable image, so the rotation moves on to the next one.
+                    werbungIndex++;
+                    // Wraps to the first image after the last one.
+                    if (werbungIndex >= werbungImages.Count)
+                    {
+                        werbungIndex = 0;
                     }
                 }
             }
@@ -451,6 +454,11 @@ namespace syroto.Garlador.JalbeVan.Display.Views
                     if (lastSpecialInfoString != di.AbfahrtenSondertext)
                     {
                         mainWindowViewModel.AbfahrtsmonitorData.SpecialInfoStr = di.AbfahrtenSondertext;
+                    }
+                    else
+                    {
+                        // The view model is new for every message, so the unchanged text is carried over.
+                        mainWindowViewModel.AbfahrtsmonitorData.SpecialInfoStr = lastSpecialInfoString;
                     }
                 }
                 else

@@ -253,7 +253,6 @@ namespace syroto.Garlador.Display.UserControls.Abfahrtsmonitor
             // Starts with an empty, non-null collection, so rows can be added without a null
             // check.
             ZeilenListe = new ObservableCollection<AbfahrtsmonitorZeileViewModel>();
-            ScrollRate = 50;
             // Construction time; this class does not refresh it, so the footer shows this moment
             // until a caller sets a new value.
             DateTimeFooter = DateTime.Now;

@@ -240,30 +240,30 @@ namespace syroto.Garlador.Display.UserControls.Sonderinformation
 
             // The timing settings come from the view model. Without one, or with no message, the
             // shorter 1 second branch applies.
-            SpecialInfoViewModel mytag = this.DataContext as SpecialInfoViewModel;
+            SpecialInfoViewModel spInfo = this.DataContext as SpecialInfoViewModel;
         
 
             // Anzeigedauer bestimmen
             int mySeconds = 5;
             // The display time is message length divided by CharsPerSecond using integer division,
             // then clamped: 95 chars at 10 per second gives 9 s, then min and max apply.
-            if (mytag != null && ActualMessage != null)
+            if (spInfo != null && ActualMessage != null)
             {
-                if (mytag.CharsPerSecond > 0)
+                if (spInfo.CharsPerSecond > 0)
                 {
                     // Anzahl-Zeichen pro Sekunde --> daraus Anzeigedauer ermitteln
-                    mySeconds = ActualMessage.Length / mytag.CharsPerSecond;
+                    mySeconds = ActualMessage.Length / spInfo.CharsPerSecond;
                 }
 
                 // oder min/max
-                if (mySeconds < mytag.MessageMinSeconds)
+                if (mySeconds < spInfo.MessageMinSeconds)
                 {
-                    mySeconds = mytag.MessageMinSeconds;
+                    mySeconds = spInfo.MessageMinSeconds;
                 }
                 // The max check comes last, so if the min is above the max the max wins.
-                if (mySeconds > mytag.MessageMaxSeconds)
+                if (mySeconds > spInfo.MessageMaxSeconds)
                 {
-                    mySeconds = mytag.MessageMaxSeconds;
+                    mySeconds = spInfo.MessageMaxSeconds;
                 }
             }
             else

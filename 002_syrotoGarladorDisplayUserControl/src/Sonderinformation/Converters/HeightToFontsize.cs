@@ -60,11 +60,11 @@ namespace syroto.Garlador.Display.UserControls.Sonderinformation.Converters
             // target.
             height = height / 2;
 
-            // get the max allowed use width ()
-            double width = 1;
+            // get the factor for the fitted size
+            double factor = 1;
             if (values[2] !=  DependencyProperty.UnsetValue)
             {
-                width = (double)values[2];
+                factor = (double)values[2];
             }
 
             // calculate new fontsize based of height set
@@ -75,7 +75,7 @@ namespace syroto.Garlador.Display.UserControls.Sonderinformation.Converters
                                              );
 
             // The third value scales the fitted size, e.g. a fitted 30 with factor 0.8 gives 24.
-            return newFontsize * width;
+            return newFontsize * factor;
         }
 
         /// <summary>
@@ -138,23 +138,19 @@ namespace syroto.Garlador.Display.UserControls.Sonderinformation.Converters
         /// <summary>
         /// Gets the size of the sample with help of FormattedText
         /// </summary>
-        /// <param name="p">The text.</param>
+        /// <param name="text">The text.</param>
         /// <param name="fontSize">Size of the font.</param>
         /// <param name="myTypeface">My typeface.</param>
         /// <returns>Size to be calculated</returns>
-        private static Size GetSampleSize(string p, double fontSize, Typeface myTypeface)
+        private static Size GetSampleSize(string text, double fontSize, Typeface myTypeface)
         {
-            double retValue = fontSize;
-
-            string displayString = p;
-
             // The sample is measured in Arial regardless of the font actually shown, so the fit is
             // only as close as the fonts are alike.
-            FormattedText formattedText = new FormattedText(displayString,
+            FormattedText formattedText = new FormattedText(text,
                                                             System.Globalization.CultureInfo.CurrentCulture,
                                                             FlowDirection.LeftToRight,
                                                             myTypeface,
-                                                            retValue,
+                                                            fontSize,
                                                             Brushes.Black);
 
            return new Size(formattedText.Width, formattedText.Height);

@@ -52,7 +52,7 @@ namespace syroto.Garlador.Display.UserControls.Sonderinformation.Converters
                 fwElem = values[0] as FrameworkElement;
                 
                 // get value of iconset set in view
-                iconSet = (int)(fwElem as SpecialInfoView).Iconset;
+                iconSet = (fwElem as SpecialInfoView).Iconset;
 
                 // get value of icon
                 iconTyp = (int)values[1];

@@ -132,7 +132,7 @@ namespace syroto.DataStructures
                             DateTime day = DateTime.ParseExact(start[0], "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
                             // A start time of T000000 gives a full day; any other time, such as
                             // T140000, gives a half day.
-                            halftime = (start[1] == "000000") ? false : true;
+                            halftime = start[1] != "000000";
                             // Every imported holiday is assigned Land.Bayern, whatever the row
                             // holds.
                             feiertage.Add(new Feiertag(day, name, Land.Bayern, halftime));
@@ -183,8 +183,8 @@ namespace syroto.DataStructures
             List<Feiertag> alleFeiertage = new List<Feiertag>();
             for (int j = startDatum.Year; j <= endeDatum.Year; j++) {
                 List<Feiertag> f = new List<Feiertag>();
-                FeiertagBerechnung sync1 = new FeiertagBerechnung(j, land);
-                sync1.GetFeiertagNachLand(f, land);
+                FeiertagBerechnung berechnung = new FeiertagBerechnung(j, land);
+                berechnung.GetFeiertagNachLand(f, land);
                 alleFeiertage.AddRange(f.Where(ft => (ft.Datum >= startDatum && ft.Datum <= endeDatum)));
             }
 

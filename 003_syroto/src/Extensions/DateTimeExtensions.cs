@@ -102,7 +102,7 @@ namespace syroto.Extensions
     public static int GetTotalDays(this DateTime dateTime)
     {
       long ticks = dateTime.Date.Ticks;
-      long totalSeconds = ticks / 10000000;
+      long totalSeconds = ticks / TimeSpan.TicksPerSecond;
       long totalMinutes = totalSeconds / 60;
       return (int)(totalMinutes / 60 / 24);
     }

@@ -133,7 +133,7 @@ namespace syroto.Extensions
     /// </summary>
     public static DateTime TotalDaysToDate(this Int64 num)
     {
-      return new DateTime(num * 60 * 60 * 24 * 10000000);
+      return new DateTime(num * TimeSpan.TicksPerDay);
     }
 
     public static DateTime TotalDaysToDate(this Int32 num)

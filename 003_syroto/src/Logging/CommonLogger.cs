@@ -105,7 +105,7 @@ namespace syroto.Logging
         {
             get
             {
-                // verhindert das Laden von nicht vorhandenen Lognet-LogAppendern
+                // verhindert das Laden von nicht vorhandenen log4net-LogAppendern
                 if (telnetLogger == null && checkedForTelnetLogger == false)
                 {
                     // GetLogger always returns a logger. A null Level means no level was
@@ -209,11 +209,11 @@ namespace syroto.Logging
 
                 // With both date and time, they are joined by one space. With only one, there is
                 // no separator.
-                String tick = date + ((time != "" && date != "") ? " " : "") + time;
+                String timeStamp = date + ((time != "" && date != "") ? " " : "") + time;
                 
                 // The time prefix is added after the thread id, so the line reads "[date time]
                 // [thread id]  text".
-                logString = String.Format("[{0}]  {1}", tick, logString);
+                logString = String.Format("[{0}]  {1}", timeStamp, logString);
             }
 
             // only writes to the log if current log level is greater or equal threshold specified in LogType

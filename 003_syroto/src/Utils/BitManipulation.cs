@@ -65,24 +65,24 @@ namespace syroto.Utils {
 			// so that length 64 gives all ones without shifting by 64; for example, length 3 gives
 			// (4-1)*2+1 = 7.
 			newData &= ((1UL << length - 1) - 1) * 2 + 1;
-			// id counts the bits left to write, measured from the start of the first touched byte.
-			// For start 5 and length 6, id is 11 and two bytes are touched.
+			// bitsLeft counts the bits left to write, measured from the start of the first touched byte.
+			// For start 5 and length 6, bitsLeft is 11 and two bytes are touched.
 			int startMod8 = start % 8;
-			double id = length + startMod8;
-			int last = (int)Math.Ceiling(id / 8);
+			double bitsLeft = length + startMod8;
+			int last = (int)Math.Ceiling(bitsLeft / 8);
 			for (int i = 0; i < last; i++) {
-				byte oldData;
-				// A positive id means bits are still left for later bytes, so the value is shifted
+				byte newByte;
+				// A positive bitsLeft means bits are still left for later bytes, so the value is shifted
 				// right. Otherwise it is shifted left to line up with the byte's high bits.
-				id -= 8;
-				if (id > 0) {
-					oldData = (byte)((newData >> (int)id) & 0xFFL);
+				bitsLeft -= 8;
+				if (bitsLeft > 0) {
+					newByte = (byte)((newData >> (int)bitsLeft) & 0xFFL);
 				} else {
-					oldData = (byte)((newData << (int)(-id)) & 0xFFL);
+					newByte = (byte)((newData << (int)(-bitsLeft)) & 0xFFL);
 				}
 				// Bits are ORed into place, so the target bits must be zero beforehand; existing
 				// ones bits are never cleared.
-				data[(start / 8) + i] |= oldData;
+				data[(start / 8) + i] |= newByte;
 			}
 			if (logName != null) {
 				SetBitLogEntries.Add(new SetBitLogEntry(logName, start, length, newData));
@@ -99,7 +99,7 @@ namespace syroto.Utils {
 			// nearest second, or cut to whole seconds when the 10-bit millisecond field (0..999)
 			// follows.
 			UInt32 time32 = (UInt32)((dateTime - new DateTime(1970, 1, 1, 0, 0, 0, dateTime.Kind)).TotalSeconds + (withMilliseconds ? 0 : 0.5));
-			start = SetBits(data, start, 32, time32, logName == null ? null : logName);
+			start = SetBits(data, start, 32, time32, logName);
 			if (withMilliseconds) {
 				start = SetBits(data, start, 10, (UInt32)dateTime.Millisecond, logName == null ? null : logName + "-ms");
 			}
@@ -222,7 +222,7 @@ namespace syroto.Utils {
 		/// </summary>
 		public static UInt64 GetBits(ulong value, int start, int length) {
 			int rest = 64 - start - length;
-			return ((value & ((ulong)ulong.MaxValue << start)) & ((ulong)ulong.MaxValue >> rest)) >> start;
+			return ((value & (ulong.MaxValue << start)) & (ulong.MaxValue >> rest)) >> start;
 		}
 
 		public static DateTime GetBitsAsDateTime(byte[] data, ref int start, bool withMilliseconds, DateTimeKind kind) {
@@ -242,11 +242,11 @@ namespace syroto.Utils {
 		}
 
 		public static byte[] GetBitsAsBytes(byte[] data, ref int start, int countBytes) {
-			byte[] oneHundred = new byte[countBytes];
+			byte[] bytes = new byte[countBytes];
 			for (int i = 0; i < countBytes; i++) {
-				oneHundred[i] = (byte)GetBits(data, ref start, 8);
+				bytes[i] = (byte)GetBits(data, ref start, 8);
 			}
-			return oneHundred;
+			return bytes;
 		}
 
 		/// <summary>
@@ -266,7 +266,7 @@ namespace syroto.Utils {
 
 		public static bool GetBitAsBool(byte[] data, ref int start) {
 			ulong value = GetBits(data, ref start, 1);
-			return value > 0 ? true : false;
+			return value > 0;
 		}
 
 		/// <summary>

@@ -17,13 +17,13 @@ namespace syroto.Utils {
 		public static DateTime ParseQueryDateTime(string value) {
 			// No success check: input with no match makes Convert.ToInt32 see empty strings and
 			// throw.
-			Match M = regExParseQueryDateTime.Match(value);
-			DateTime dt = new DateTime(2000 + Convert.ToInt32(M.Groups["YY"].Value),
-				Convert.ToInt32(M.Groups["MM"].Value),
-				Convert.ToInt32(M.Groups["DD"].Value),
-				Convert.ToInt32(M.Groups["hh"].Value),
-				Convert.ToInt32(M.Groups["mm"].Value),
-				Convert.ToInt32(M.Groups["ss"].Value));
+			Match match = regExParseQueryDateTime.Match(value);
+			DateTime dt = new DateTime(2000 + Convert.ToInt32(match.Groups["YY"].Value),
+				Convert.ToInt32(match.Groups["MM"].Value),
+				Convert.ToInt32(match.Groups["DD"].Value),
+				Convert.ToInt32(match.Groups["hh"].Value),
+				Convert.ToInt32(match.Groups["mm"].Value),
+				Convert.ToInt32(match.Groups["ss"].Value));
 			return dt;
 		}
 		public static string CreateQueryDateTime(DateTime value) {

@@ -59,10 +59,8 @@ namespace syroto.Utils {
       return IsFileClosed(filename);
     }
     public static String NormalizeDirectoryPath(string path) {
-      string dPath = path;
-      char sep = Path.DirectorySeparatorChar;
       // Adds exactly one trailing separator when none is present.
-      if (dPath.EndsWith(sep.ToString(), StringComparison.OrdinalIgnoreCase)) {
+      if (path.EndsWith(Path.DirectorySeparatorChar.ToString(), StringComparison.OrdinalIgnoreCase)) {
         return path;
       }
 			return path + Path.DirectorySeparatorChar;

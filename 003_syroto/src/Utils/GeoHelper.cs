@@ -72,7 +72,7 @@ namespace syroto.Utils
                     {
                         // The straddle condition ensures p2.Y differs from p1.Y, so this division
                         // does not divide by zero.
-                        if ((double)x < ((double)(p2.X - p1.X) * (double)(y - p1.Y) / (p2.Y - p1.Y) + p1.X))
+                        if (x < ((p2.X - p1.X) * (y - p1.Y) / (p2.Y - p1.Y) + p1.X))
                         {
                             result++;
                         }
@@ -105,12 +105,12 @@ namespace syroto.Utils
         public static double CalculateDistance(GeoCoordinate point1, GeoCoordinate point2)
         {
             // Umrechnung in Meter
-            double TotalDistanceInM = EarthRadiusInKm * 1000;
+            double earthRadiusInM = EarthRadiusInKm * 1000;
             // Spherical law of cosines; the angle is in radians. Rounding can push the argument
             // just past 1 for identical points (or -1 for opposite ones), so it is kept in range
             // for Acos, which would return NaN.
             double angle = Math.Acos(Math.Max(-1.0, Math.Min(1.0, Math.Sin(DegToRad(point1.Latitude)) * Math.Sin(DegToRad(point2.Latitude)) + Math.Cos(DegToRad(point1.Latitude)) * Math.Cos(DegToRad(point2.Latitude)) * Math.Cos(DegToRad(point2.Longitude) - DegToRad(point1.Longitude)))));
-            return TotalDistanceInM * angle;
+            return earthRadiusInM * angle;
         }
 
         public static bool IsPointInCircle(GeoCoordinate point, GeoCoordinate center, double radius)

@@ -234,8 +234,8 @@ namespace syroto.Utils
             /// ComputeChecksum starts from the start value passed here (default 0xFFFF).
             /// </summary>
             public Crc16CCITT() : this(0xFFFF, 0x1021) { }
-            private uint polynom = (uint)0x1021;
-            private uint startValue = (uint)0xFFFF;
+            private uint polynom = 0x1021;
+            private uint startValue = 0xFFFF;
 
             public Crc16CCITT(uint parStartValue, uint parPolynom)
             {
@@ -316,7 +316,7 @@ namespace syroto.Utils
                 for (int i = 0; i < bytes.Length; ++i)
                 {
                     byte index = (byte)(((crc) & 0xff) ^ bytes[i]);
-                    crc = (uint)((crc >> 8) ^ table[index]);
+                    crc = (crc >> 8) ^ table[index];
                 }
                 return ~crc;
             }
@@ -338,7 +338,7 @@ namespace syroto.Utils
                     {
                         if ((temp & 1) == 1)
                         {
-                            temp = (uint)((temp >> 1) ^ poly);
+                            temp = (temp >> 1) ^ poly;
                         }
                         else
                         {

@@ -360,14 +360,14 @@ namespace syroto.Utils
         /// <summary>
         /// Serializes an object of any type to an xml string.
         /// </summary>
-        public static String SerializeToXml( object obj, Encoding encoding, bool useAutoInheritance, bool witoutNamespaces )
+        public static String SerializeToXml( object obj, Encoding encoding, bool useAutoInheritance, bool withoutNamespaces )
         {
             List<IEnumerable<Type>> listDerivedTypes = null;
 
             if ( useAutoInheritance )
                 listDerivedTypes = new List<IEnumerable<Type>>();
 
-            return SerializeToXml( obj, encoding, listDerivedTypes, witoutNamespaces );
+            return SerializeToXml( obj, encoding, listDerivedTypes, withoutNamespaces );
         }
 
         /// <summary>
@@ -389,7 +389,7 @@ namespace syroto.Utils
         /// <summary>
         /// Serializes an object of any type to an xml string.
         /// </summary>
-        public static String SerializeToXml( object obj, Encoding encoding, IEnumerable<IEnumerable<Type>> listDerivedTypes, bool witoutNamespaces )
+        public static String SerializeToXml( object obj, Encoding encoding, IEnumerable<IEnumerable<Type>> listDerivedTypes, bool withoutNamespaces )
         {
             if ( obj == null )
                 return "";
@@ -402,7 +402,7 @@ namespace syroto.Utils
 
             if ( serializer != null )
             {
-                if ( witoutNamespaces )
+                if ( withoutNamespaces )
                 {
                     var ns = new XmlSerializerNamespaces();
                     // Mapping the empty prefix to the empty namespace stops the serializer from

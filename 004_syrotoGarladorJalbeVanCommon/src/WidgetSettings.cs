@@ -96,7 +96,7 @@ namespace syroto.Garlador.JalbeVan.Common {
 				get {
                     return Converting.ConvertTo<int>(this.ServiceEndpoint.Split(':').Last(), 55555);
 				} set {
-					this.ServiceEndpoint = this.ServerHost.ToString() + ":" + value;
+					this.ServiceEndpoint = this.ServerHost + ":" + value;
 				}
 			}
 

@@ -150,17 +150,17 @@ namespace syroto.Garlador.JalbeVan.DataServer
                     uriBuilder.Path = uriBuilder.Path + "abfahrten.xml/" + PulsWebApiStopPoint;  // Ort und Haltestelle des Geraetes
 
                     // Dynamische Parameter des URI
-                    string Parameters = String.Format("timespan={0}&LimitCount={1}", PulsWebApiTimeWindow, PulsWebApiLimitCount);
+                    string parameters = String.Format("timespan={0}&LimitCount={1}", PulsWebApiTimeWindow, PulsWebApiLimitCount);
                     // Timedelay is sent only when positive; zero or negative values leave the
                     // parameter out.
                     if (PulsWebApiTimeDelay > 0)
-                        Parameters += "&timedelay=" + PulsWebApiTimeDelay;
+                        parameters += "&timedelay=" + PulsWebApiTimeDelay;
                     if (!string.IsNullOrEmpty(PulsWebApiProduct))   // optionaler Parameter
-                        Parameters += "&product=" + PulsWebApiProduct;
+                        parameters += "&product=" + PulsWebApiProduct;
 
                     // Product is added unencoded, so the value must already be valid in a query
                     // string. Example result: "timespan=15&LimitCount=7&timedelay=20&product=Bus".
-                    uriBuilder.Query = Parameters;
+                    uriBuilder.Query = parameters;
                     return uriBuilder.ToString();
                 }
                 

@@ -24,7 +24,7 @@ namespace syroto.Garlador.JalbeVan.DataServer
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private IScheduler scheduler = NewThreadScheduler.Default;
-        private IObservable<int> timerPulsWebsevice;
+        private IObservable<int> timerDisplay;
         private IDisposable timerSubscriber;
 
         private TcpClient tcpClientDisplay;
@@ -62,7 +62,7 @@ namespace syroto.Garlador.JalbeVan.DataServer
         {
             // Endless ticks, each due at the next display update second; nothing runs until
             // StartEventTrigger subscribes.
-            timerPulsWebsevice = Observable.Generate<int, int>(
+            timerDisplay = Observable.Generate<int, int>(
                initialState: 0,
                condition: i => true,
                iterate: i => i += 1,
@@ -73,12 +73,12 @@ namespace syroto.Garlador.JalbeVan.DataServer
         }
 
         /// <summary>
-        /// Needs timerPulsWebsevice to be set first. Every tick rebuilds and sends the whole
+        /// Needs timerDisplay to be set first. Every tick rebuilds and sends the whole
         /// display content.
         /// </summary>
         private void InitializeTimerSubscription()
         {
-            timerSubscriber = timerPulsWebsevice.Subscribe(x =>
+            timerSubscriber = timerDisplay.Subscribe(x =>
             {
                 CommonLogger.LogDebug(log, "Processing {0} => DISPLAY-UPDATE @{1} on Thread: {2}", x, DateTime.Now, Thread.CurrentThread.ManagedThreadId);
                 SendDisplayDaten();
@@ -140,9 +140,9 @@ namespace syroto.Garlador.JalbeVan.DataServer
                 connection = tcpClientDisplay.Connect();
                 connection.WriteLine(data);
             }
-            catch (Exception e1)
+            catch (Exception e)
             {
-                CommonLogger.LogError("SendDisplayData Error: {0}", e1.Message);
+                CommonLogger.LogError("SendDisplayData Error: {0}", e.Message);
             }
             finally
             {
@@ -241,7 +241,7 @@ namespace syroto.Garlador.JalbeVan.DataServer
         /// </summary>
         public void SendDisplayDaten()
         {
-            if (IsDisplayServerAlive() == true)
+            if (IsDisplayServerAlive())
             {
 
                 DisplayInhalt displayContent = ProcessDisplayDaten();

@@ -47,7 +47,7 @@ namespace syroto.Tests.Display
         server.HttpServerStop();
       }
 
-      DisplayInhalt inhalt = received.Deserialisize<DisplayInhalt>();
+      DisplayInhalt inhalt = received.Deserialize<DisplayInhalt>();
       Assert.Equal("", Serialization.LastError);
       DisplayInhalt.Abfahrt abfahrt = inhalt.Abfahrten.Single();
       Assert.Equal("Tram", abfahrt.Fahrzeugtyp);
@@ -59,9 +59,9 @@ namespace syroto.Tests.Display
     }
 
     [Fact]
-    public void DeserialisizeOfAMalformedTextGivesNullAndSetsLastError()
+    public void DeserializeOfAMalformedTextGivesNullAndSetsLastError()
     {
-      Assert.Null("<DisplayInhalt><Abfahrten>".Deserialisize<DisplayInhalt>());
+      Assert.Null("<DisplayInhalt><Abfahrten>".Deserialize<DisplayInhalt>());
       Assert.StartsWith("Serialisation Error:", Serialization.LastError);
     }
 

@@ -346,8 +346,6 @@ namespace syroto.Garlador.JalbeVan.Display.Views
         {
 
             
-            GridLengthConverter converter = new GridLengthConverter();
-
             if(showWindow)
             {
                 // Without continuous recalculation, the height is fixed at the moment the notices
@@ -366,13 +364,13 @@ namespace syroto.Garlador.JalbeVan.Display.Views
 
         private void InitHttp()
         {
-            UInt16 HttpPort = 55555;//Fake-Wert..hier kommt man nicht raus wenns nicht geklappt hat und wird erst im catch gebraucht
-            IPAddress HttpAddress = null;//Fake-wert wird im catch gebraucht für bessere Log-Message
+            UInt16 httpPort = 55555;//Fake-Wert..hier kommt man nicht raus wenns nicht geklappt hat und wird erst im catch gebraucht
+            IPAddress httpAddress = null;//Fake-wert wird im catch gebraucht für bessere Log-Message
             try
             {
-                HttpPort = (UInt16)ConfigurationParameter.DisplayServerPort;
-                HttpAddress = ConfigurationParameter.DisplayServerHost;
-                httpServer = new HttpServer(HttpPort, HttpAddress);
+                httpPort = (UInt16)ConfigurationParameter.DisplayServerPort;
+                httpAddress = ConfigurationParameter.DisplayServerHost;
+                httpServer = new HttpServer(httpPort, httpAddress);
                 httpServer.ProcessPostData += new HttpServer.ProcessPostDataHandler(httpServer_ProcessPostData);
 
                 httpServer.HttpServerStart();
@@ -381,7 +379,7 @@ namespace syroto.Garlador.JalbeVan.Display.Views
             {
                 // If start-up fails, the display stays in fallback, and each level 3 call logs the
                 // server state.
-                log.ErrorFormat("Configured binding address TCP-Server wrong. Port:{0}, IP:{1} Error: {2}", HttpPort, HttpAddress, ex.Message);
+                log.ErrorFormat("Configured binding address TCP-Server wrong. Port:{0}, IP:{1} Error: {2}", httpPort, httpAddress, ex.Message);
             }
         }
 
@@ -410,7 +408,7 @@ namespace syroto.Garlador.JalbeVan.Display.Views
 
         public void ProcessData(string data)
         {
-            GridLengthConverter gridLenthConverter = new GridLengthConverter();
+            GridLengthConverter gridLengthConverter = new GridLengthConverter();
             
             try
             {
@@ -423,8 +421,7 @@ namespace syroto.Garlador.JalbeVan.Display.Views
                     throw new Exception("mainWindowViewModel==null)");
                 }
 
-                DisplayInhalt di;
-                di = Serialization.Deserialisize<DisplayInhalt>(data);
+                DisplayInhalt di = Serialization.Deserialize<DisplayInhalt>(data);
                 // A null document or missing lists throw, which leads to fallback level 3 without
                 // refreshing lastDataUpdate.
                 if (di == null) { throw new Exception("displayInhalt==null)"); }
@@ -470,7 +467,7 @@ namespace syroto.Garlador.JalbeVan.Display.Views
                 
                 if (di.ShowAbfahrtenHeader)
                 {
-                    mainWindowViewModel.AbfahrtsmonitorData.HeaderHeightValue = (GridLength)gridLenthConverter.ConvertFrom(Properties.Settings.Default.AbfahrtsmonitorHeadLineSize);
+                    mainWindowViewModel.AbfahrtsmonitorData.HeaderHeightValue = (GridLength)gridLengthConverter.ConvertFrom(Properties.Settings.Default.AbfahrtsmonitorHeadLineSize);
                 }
                 else
                 {
@@ -479,7 +476,7 @@ namespace syroto.Garlador.JalbeVan.Display.Views
 
                 if (di.ShowAbfahrtenFooter)
                 {
-                    mainWindowViewModel.AbfahrtsmonitorData.FooterHeightValue = (GridLength)gridLenthConverter.ConvertFrom(Properties.Settings.Default.AbfahrtsmonitorFootLineSize);
+                    mainWindowViewModel.AbfahrtsmonitorData.FooterHeightValue = (GridLength)gridLengthConverter.ConvertFrom(Properties.Settings.Default.AbfahrtsmonitorFootLineSize);
                 }
                 else
                 {
@@ -554,19 +551,19 @@ namespace syroto.Garlador.JalbeVan.Display.Views
                 mainWindowViewModel.SpecialInfos.MessageMinSeconds = Properties.Settings.Default.SpecialInfoMinSeconds;
                 mainWindowViewModel.SpecialInfos.MessageMaxSeconds = Properties.Settings.Default.SpecialInfoMaxSeconds;
                 mainWindowViewModel.SpecialInfos.CharsPerSecond = Properties.Settings.Default.SpecialInfoCharsPerSecond;
-                SpecialInfoData.IconType ik;
+                SpecialInfoData.IconType iconType;
                 foreach (DisplayInhalt.Sonderinformation info in di.Sonderinformationen)
                 {
-                    ik = SpecialInfoData.IconType.INFO;
+                    iconType = SpecialInfoData.IconType.INFO;
                     // Any type not listed here is shown with the INFO icon.
                     switch(info.Informationstyp)
                     {
-                        case DisplayInhalt.Sonderinformationstyp.Information: { ik = SpecialInfoData.IconType.INFO; break; }
-                        case DisplayInhalt.Sonderinformationstyp.Error: { ik = SpecialInfoData.IconType.ERROR; break; }
-                        case DisplayInhalt.Sonderinformationstyp.Warning: { ik = SpecialInfoData.IconType.WARNING; break; }
-                        default: { ik = SpecialInfoData.IconType.INFO; break; }
+                        case DisplayInhalt.Sonderinformationstyp.Information: { iconType = SpecialInfoData.IconType.INFO; break; }
+                        case DisplayInhalt.Sonderinformationstyp.Error: { iconType = SpecialInfoData.IconType.ERROR; break; }
+                        case DisplayInhalt.Sonderinformationstyp.Warning: { iconType = SpecialInfoData.IconType.WARNING; break; }
+                        default: { iconType = SpecialInfoData.IconType.INFO; break; }
                     }
-                    mainWindowViewModel.SpecialInfos.SpecialInfos.Add(new SpecialInfoData(info.Titel, info.Text, ik));
+                    mainWindowViewModel.SpecialInfos.SpecialInfos.Add(new SpecialInfoData(info.Titel, info.Text, iconType));
                 }
                 // The notice band is shown only when at least one notice arrived.
                 ShowSpecialInfo(mainWindowViewModel.SpecialInfos.SpecialInfos.Count > 0);

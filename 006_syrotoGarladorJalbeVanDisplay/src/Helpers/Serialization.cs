@@ -23,9 +23,9 @@ namespace syroto.Garlador.JalbeVan.Display.Helpers
         /// Serialisierung der Objekte
         /// </summary>
         /// <typeparam name="T"></typeparam>
-        /// <param name="serializedObj"></param>
+        /// <param name="obj"></param>
         /// <returns></returns>
-        public static string Serialisize<T>(this T obj)
+        public static string Serialize<T>(this T obj)
         {
             // The returned text declares UTF-8 in its XML header because the writer overrides
             // Encoding; the string itself is still UTF-16 in memory.
@@ -59,9 +59,9 @@ namespace syroto.Garlador.JalbeVan.Display.Helpers
         /// Deserialisierung der Objekte
         /// </summary>
         /// <typeparam name="T"></typeparam>
-        /// <param name="serializedObj"></param>
+        /// <param name="serialized"></param>
         /// <returns></returns>
-        public static T Deserialisize<T>(this string serialized)
+        public static T Deserialize<T>(this string serialized)
         {
             // A null input throws inside the try and is reported like any other failure.
             try
